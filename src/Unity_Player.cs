@@ -1,0 +1,224 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Message from the host. JsonUtility matches JSON keys to these field names, so renaming a field
+/// breaks parsing.
+/// </summary>
+[Serializable]
+public class PlayerData
+{
+	public string numStr;
+	public string actionName;
+	public string templateID;
+	public int type;
+	public int state;
+	public long fromTime;
+	public long toTime;
+	public long todayTime;
+
+	public PlayerData(string numStr, int type,int state, long fromTime, long toTime, long todayTime, string templateID)
+	{
+		this.numStr = numStr;
+		this.type = type;
+		this.state = state;
+		this.fromTime = fromTime;
+		this.toTime = toTime;
+		this.todayTime = todayTime;
+		this.templateID = templateID;
+	}
+}
+
+/// <summary>
+/// Message sent to the host. JsonUtility writes every public field, so fields a constructor leaves
+/// unset still go out with default values.
+/// </summary>
+[Serializable]
+public class ToPlayer
+{
+	public int type;
+	public int verification;
+	public string image;
+	public string templateID;
+	public int lockState;
+	public ToPlayer(int type, int verification, string image, string templateID, int lockState)
+	{
+		this.type = type;
+		this.verification = verification;
+		this.image = image;
+		this.templateID = templateID;
+		this.lockState = lockState;
+	}
+
+	public ToPlayer(string image)
+	{
+		this.image = image;
+	}
+
+	public ToPlayer(string templateID, int lockState)
+	{
+		this.templateID = templateID;
+		this.lockState = lockState;
+	}
+
+	public ToPlayer(int type, int verification)
+	{
+		this.type = type;
+		this.verification = verification;
+	}
+}
+
+public class Unity_Player : MonoBehaviour
+{
+	public static Unity_Player instance;
+
+	private AndroidJavaObject androidObj;
+
+	public static PlayerData josnData;
+
+	public string[] unlockNames;
+	public string modleName;
+
+	void Awake()
+	{
+		instance = this;
+		// Keeps the current Android activity, which is the receiver for every InputToPlayer call.
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		androidObj = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+	}
+
+	private TouchInfo touchInfo;
+
+	public void SendTexture(Texture2D tex)
+	{
+		byte[] bytes = tex.EncodeToJPG();
+		string data = Convert.ToBase64String(bytes);
+
+		ToPlayer toJson = new ToPlayer(data);
+		string toJosn = JsonUtility.ToJson(toJson);
+		InputToPlayer("appShareImage", toJosn);
+	}
+
+	public void SendLockState(string id, int state)
+	{
+		ToPlayer toJson = new ToPlayer(id, state);
+		string toJosn = JsonUtility.ToJson(toJson);
+		InputToPlayer("appClickTemplate", toJosn);
+		Debug.LogError(id+"_"+state);
+	}
+
+	/// <summary>
+	/// Takes one JSON command from the host. Text that fails to parse is logged and dropped.
+	/// </summary>
+	public void PlayerToUnity(string jsonStr)
+	{
+		try
+		{
+			josnData = JsonUtility.FromJson<PlayerData>(jsonStr);
+			Debug.LogWarning("josnData: " + josnData.numStr + "_" + josnData.state + "_" + josnData.fromTime + "_" + josnData.toTime + "_" + josnData.todayTime);
+		}
+		catch(Exception e)
+		{
+			Debug.LogError("Exception: " + e);
+			return;
+		}
+
+		if(josnData.numStr == "appSubscribeState")
+		{
+			Debug.LogError("appSubscribeState: " + josnData.state);
+			// Only state 2 unlocks; any other value locks.
+			if (josnData.state == 2)
+			{
+				FileSelected.Unlock();
+			}
+			else
+			{
+				FileSelected.Tolock();
+			}
+		}
+
+		if (josnData.numStr == "appLanguage")
+		{
+			GameSetting.instance.ChangeLanguage(josnData.type);
+		}
+
+		if (josnData.numStr == "appVerification")
+		{
+			ModleMaker.instance.verPlayer.SetActive(true);
+			ModleMaker.instance.verPlayer.GetComponent<Verification>().correctFunction = josnData.actionName;
+
+			// Handlers are added with +=. Verification clears them in OnDisable, so each request
+			// leaves exactly one subscription.
+			ModleMaker.instance.verPlayer.GetComponent<Verification>().correctAction += CorrectFunctionName;
+			ModleMaker.instance.verPlayer.GetComponent<Verification>().uncorrectAction += UncorrectFunctionName;
+		}
+
+		if (josnData.numStr == "appUnlockTemplate")
+		{
+				// Comma-separated IDs, e.g. "a,b" gives two unlocks. Parts are not trimmed, so "a,
+				// b" yields " b".
+				unlockNames = josnData.templateID.Split(',');
+			for(int i = 0; i < unlockNames.Length; i++)
+			{
+				FileSelected.Unlock(unlockNames[i]);
+			}
+		}
+	}
+
+	public void reChick()
+	{
+		Debug.LogError("reChick--------------");
+		InputToPlayer("appUnityInitAfter");
+	}
+
+	public void CorrectFunctionName(string function)
+	{
+		// verification 1 means the answer was right; UncorrectFunctionName sends 0.
+		ToPlayer toJosn = new ToPlayer(1, 1);
+		string json = JsonUtility.ToJson(toJosn);
+		InputToPlayer(function, json);
+	}
+
+	public void UncorrectFunctionName(string function)
+	{
+		ToPlayer toJosn = new ToPlayer(1, 0);
+		string json = JsonUtility.ToJson(toJosn);
+		InputToPlayer(function, json);
+	}
+
+	IEnumerator DelaySet()
+	{
+		yield return new WaitForSeconds(3);
+
+		FileSelected.TestLock();
+	}
+
+	public void InputToPlayer(string data, string jsonStr = "")
+	{
+		try
+		{
+			if (data == "appSubscribeState")
+			{
+				Debug.LogError("------------------appSubscribeState");
+				// Refreshes the local lock state before the host is told.
+				FileSelected.TestLock();
+			}
+			
+			// Calls the Java method UnityToPlayer(data, jsonStr). Any failure here is only logged.
+			androidObj.Call("UnityToPlayer", new object[] {data, jsonStr });
+			
+		}
+		catch(Exception e)
+			{
+
+			Debug.LogWarning(e);
+		}
+	}
+
+	private void OnGUI()
+	{
+	}
+
+}
