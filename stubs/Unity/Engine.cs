@@ -62,8 +62,8 @@ namespace UnityEngine
 
         public static void SetMouse(Vector2 position, bool down) { mouse = position; mouseDown = down; }
 
-        /// <summary>One frame: Start, Update, tweens, coroutines, rendering, end of frame, destroys.</summary>
-        public static void Step()
+        /// <summary>One frame: input events, Start, Update, tweens, coroutines, rendering, end of frame, destroys.</summary>
+        public static void Step(Action input = null)
         {
             frame++;
             Time.deltaTime = frameTime;
@@ -71,6 +71,7 @@ namespace UnityEngine
             Input.down = mouseDown && !mouseWasDown;
             Input.up = !mouseDown && mouseWasDown;
             mouseWasDown = mouseDown;
+            if (input != null) Safe(input);
             var behaviours = Behaviours();
             foreach (var b in behaviours)
                 if (b.Live && !b.started) { b.started = true; Call(b, "Start"); }
