@@ -129,7 +129,8 @@ namespace UnityEngine
         public static void Log(object message) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogException(Exception exception) => Write("Exception: ", exception);
+        public static void LogException(Exception exception) =>
+            Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " " + (exception.StackTrace ?? "").Split('\n')[0].Trim());
     }
 
     public static class Time
