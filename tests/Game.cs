@@ -11,16 +11,17 @@ public static class Game
 {
     public static string Data;
 
-    public static void Start(float seconds = 3)
+    public static void Start(float seconds = 3, string data = null)
     {
         // The game's statics outlive a scene, as in one Unity player; each test starts a new player.
         ModleMaker.instances = new ModleMaker[2];
+        ModleMaker.instance = null;
         LoadRes.instance = null;
         ChooseType.instances.Clear();
         FileSelected.cells = null;
         FontChange.ChangeAction = null;
         FontChange.nLan = 0;
-        Data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Engine.printLog = false;
         Scene.Build(Data, Host.Resources());
         Host.Wait(seconds);
