@@ -303,6 +303,7 @@ public static class Scene
         mainCamera.cullingMask = ~(1 << 8);
         mainCamera.backgroundColor = Color.white;
         mainCamera.depth = 8;
+        mainCamera.orthographicSize = 6;
 
         var limite = Engine.Prefab("limiteCamera");
         var limiteCamera = limite.AddComponent<Camera>();

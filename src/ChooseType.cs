@@ -21,7 +21,15 @@ public class ChooseType : MonoBehaviour
 
 	private void Awake()
 	{
-		instances.Add(this);
+		// A rebuilt picker takes its list's place, so instances[NowIns] is never a destroyed one.
+		if (instances.Count > ModleMaker.NowIns)
+		{
+			instances[ModleMaker.NowIns] = this;
+		}
+		else
+		{
+			instances.Add(this);
+		}
 	}
 
 	private void OnEnable()

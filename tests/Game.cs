@@ -36,7 +36,7 @@ public static class Game
     /// <summary>Opens a free character of list 0 and starts painting it.</summary>
     public static void OpenPainting(string name = "HDMouse")
     {
-        Host.Click(name);
+        if (!Find<UnityEngine.UI.Toggle>(name).isOn) Host.Click(name);
         Host.Click(name);
         Host.Wait(3);
         Host.Click("Painting");
