@@ -65,6 +65,9 @@ public class RulesTests
     public void TheCanvasCopiesZPartsStoresPaintedPartsAndDeletesThem()
     {
         Game.Start(0);
+        // As SpriteMake.Awake sets them on the 1920x1080 screen.
+        SpriteMake.displaySize = new Vector2(1920, 1080);
+        SpriteMake.SetSize = new Vector2(2, 2);
         var raw = new GameObject("raw").AddComponent<RawImage>();
         var res = new TextureResMgr(raw, "HDMouse");
         res.AddListSprite("HDMouse");
