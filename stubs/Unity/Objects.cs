@@ -210,7 +210,6 @@ namespace UnityEngine
         }
 
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public Transform Find(string path)
         {

@@ -163,8 +163,6 @@ namespace UnityEngine
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
             => new RenderTexture(width, height, depthBuffer);
 
-        public static void ReleaseTemporary(RenderTexture temp) { }
-
         // Draws the last camera render: its background, then each texture times its colour over
         // the whole target, blended by alpha.
         internal void Realize()
