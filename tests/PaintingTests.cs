@@ -8,9 +8,8 @@ using Xunit;
 
 public class PaintingTests
 {
-    static UnityArmatureComponent Figure() => GameObject.Find("Paint(Clone)") == null
-        ? GameObject.Find("MeshParent").transform.Cast<Transform>().First(t => t.name == "Paint").GetComponent<UnityArmatureComponent>()
-        : null;
+    static UnityArmatureComponent Figure() =>
+        GameObject.Find("MeshParent").transform.Cast<Transform>().First(t => t.name == "Paint").GetComponent<UnityArmatureComponent>();
 
     static void SaveArtworks(params string[] names)
     {
