@@ -231,18 +231,19 @@ namespace UnityEngine
         static void Render()
         {
             var cameras = new List<Camera>();
+            var renderers = new List<MeshRenderer>();
             foreach (var go in All())
                 if (go.activeInHierarchy)
-                    foreach (var c in go.components) if (c is Camera cam && cam.enabled) cameras.Add(cam);
+                    foreach (var c in go.components)
+                    {
+                        if (c is Camera cam && cam.enabled) cameras.Add(cam);
+                        if (c is MeshRenderer r && r.enabled && r.sharedMaterial != null) renderers.Add(r);
+                    }
             foreach (var cam in cameras.OrderBy(c => c.depth))
             {
                 var target = cam.targetTexture ?? screen;
-                var draws = new List<(Texture, Color)>();
-                foreach (var go in All())
-                    if (go.activeInHierarchy && (cam.cullingMask & (1 << go.layer)) != 0)
-                        foreach (var c in go.components)
-                            if (c is MeshRenderer r && r.enabled && r.sharedMaterial != null)
-                                draws.Add((r.sharedMaterial.GetTexture("_MainTex"), r.sharedMaterial.GetColor("_Color")));
+                var draws = renderers.Where(r => (cam.cullingMask & (1 << r.gameObject.layer)) != 0)
+                    .Select(r => ((Texture)r.sharedMaterial.GetTexture("_MainTex"), r.sharedMaterial.GetColor("_Color"))).ToList();
                 target.pending = (cam.backgroundColor, draws);
             }
             RenderTexture.active = null;
