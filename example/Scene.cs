@@ -182,7 +182,9 @@ public static class Scene
             UnityEventTools.AddObjectPersistentListener<Image>(chip.onClick, textureView.SelectColor, chip.image);
             UnityEventTools.AddObjectPersistentListener<RectTransform>(chip.onClick, uiMgr.SetChooseColor, (RectTransform)chip.transform);
         }
-        var rainbow = Button(colorView, "Rainbow", textureView.SelectColor, true);
+        var rainbow = Button(colorView, "Rainbow");
+        UnityEventTools.AddObjectPersistentListener<Image>(rainbow.onClick, textureView.SelectColor, rainbow.image);
+        UnityEventTools.AddBoolPersistentListener(rainbow.onClick, textureView.SelectColor, true);
         UnityEventTools.AddObjectPersistentListener<RectTransform>(rainbow.onClick, uiMgr.SetChooseColor, (RectTransform)rainbow.transform);
         var eraser = Button(colorView, "Eraser", textureView.SelectRemove);
         UnityEventTools.AddObjectPersistentListener<RectTransform>(eraser.onClick, uiMgr.SetChooseColor, (RectTransform)eraser.transform);
@@ -228,6 +230,7 @@ public static class Scene
         pngChange.setFavorite = Label(history, "SetFavoriteText", "favourite");
         pngChange.chanelFavorite = Label(history, "ChanelFavoriteText", "not favourite");
         var only = Add<Toggle>(history, "OnlyFavorite");
+        pngChange.favoriteToggle = only;
         pngChange.chack = Add<Image>(only.gameObject, "Check");
         UnityEventTools.AddObjectPersistentListener<Toggle>(only.onValueChanged, pngChange.OnlyFavorite, only);
         Button(history, "Delete", pngChange.ClearThisTexture);
@@ -239,6 +242,7 @@ public static class Scene
         uiMgr.plan = Add<Image>(old, "Plan").gameObject;
         uiMgr.animationPlan = Node("AnimationPlan", old);
         uiMgr.shouzhi = Node("Shouzhi", old);
+        uiMgr.shouzhi.transform.localScale = Vector3.zero;
         return painting;
     }
 

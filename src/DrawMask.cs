@@ -19,6 +19,9 @@ public class DrawMask : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        // Draws into its own copy, so every opening starts with a blank mask.
+        RawImage rawImage = GetComponent<RawImage>();
+        rawImage.texture = Instantiate(rawImage.texture);
     }
 
     public void StartMove()

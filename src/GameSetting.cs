@@ -47,7 +47,8 @@ public class GameSetting : MonoBehaviour
 		{
 			ChangeLanguage(PlayerPrefs.GetInt("language"));
 		}
-		verificationObj = ModleMaker.instance.verAllPngs;
+		if (ModleMaker.instance != null)
+			verificationObj = ModleMaker.instance.verAllPngs;
 		// Draws the settings panel last, above its siblings.
 		settingPlan.SetSiblingIndex(settingPlan.parent.childCount - 1);
 	}

@@ -121,7 +121,7 @@ public class LoadRes
                     HistoryList.Clear();
                 }
                 if (this.textureDir != null)
-                    this.textureDir.Clear();
+                    this.textureDir.Remove(pngsName);
                 yield return 0;
                 action(true);
             }
@@ -190,6 +190,7 @@ public class LoadRes
         {
             DirectoryInfo dir = new DirectoryInfo(PathURL + pngName + "/");
             var filse = dir.GetFiles();
+            Array.Sort(filse, (a, b) => string.CompareOrdinal(a.Name, b.Name));
             for (int i = 0; i < filse.Length; i++)
             {
                 // Keeps only names whose last three characters are "png"; a name shorter than
@@ -406,14 +407,16 @@ public class LoadRes
                 continue;
             path = PathURL + name + "/";
             DirectoryInfo dir2 = new DirectoryInfo(path);
+            var files = dir2.GetFiles();
+            Array.Sort(files, (a, b) => string.CompareOrdinal(a.Name, b.Name));
             Debug.LogError("path_N: " + dir2.GetFiles().Length);
             if (dir2.GetFiles().Length == 0)
                 continue;
             for (int i = 0; i < dir2.GetFiles().Length; i++)
             {
-                if (dir2.GetFiles()[i].Name.Remove(0, dir2.GetFiles()[i].Name.Length - 3) == "png")
+                if (files[i].Name.Remove(0, files[i].Name.Length - 3) == "png")
                 {
-                    path += dir2.GetFiles()[i].Name;
+                    path += files[i].Name;
                     break;
                 }
             }

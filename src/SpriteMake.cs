@@ -317,13 +317,13 @@ public class SpriteMake : MonoBehaviour
                 {
                     float percent = textureView.touchPos.ChickComplete();
 
-                    if (percent > 0.1f)
+                    if (percent > 0.1f && _CurSprite > 0)
                     {
                         UiMgr.instance.SetStepBackEnable(true);
                     }
 
                     // With Complete 0.8, Next is enabled above 0.6 and the step advances by itself
-                    // at 0.8. Back is enabled above 0.1.
+                    // at 0.8. Back is enabled above 0.1 when there is a previous part.
                     if (percent > touchInfo.Complete[_CurSprite] - 0.2f)
                     {
                         UiMgr.instance.SetStepNextEnable(true);
@@ -639,6 +639,7 @@ public class SpriteMake : MonoBehaviour
     {
         textureView.touchPos.InitComplete();
         UiMgr.instance.SetStepNextEnable(false);
+        UiMgr.instance.SetStepBackEnable(false);
         // Uses _CurSprite - 1 because the index is decremented only afterwards.
         TextureRes.DeleteTextureInPng(_CurSprite - 1);
         ChangeLimite(ChangeSpriteBeforeRenender());

@@ -42,6 +42,9 @@ public class PaintingTests
     {
         Game.Start();
         Game.OpenPainting();
+        Host.Drag(new Vector2(100, 700), new Vector2(400, 700), 5);
+        Host.Wait(2.2f);
+        Assert.False(Game.Find<Button>("Back").interactable);
         Game.PaintPart(0);
         Host.Wait(4);
         Host.Drag(new Vector2(1060, 700), new Vector2(1400, 700), 5);
@@ -54,6 +57,7 @@ public class PaintingTests
         Host.Drag(new Vector2(1060, 700), new Vector2(1400, 700), 5);
         Host.Wait(2.2f);
         Host.Click("Back");
+        Assert.False(Game.Find<Button>("Back").interactable);
         Host.Wait(4);
         Assert.Equal("Error:  curTextureRect  xMax: 839 xMin: 120 yMax: 1011 yMin: 607", Engine.log.Last(l => l.Contains("curTextureRect")));
     }
@@ -70,8 +74,11 @@ public class PaintingTests
         Host.Drag(new Vector2(100, 700), new Vector2(400, 700), 5);
         Host.Click("Eraser");
         Host.Drag(new Vector2(100, 700), new Vector2(400, 700), 5);
-        Host.Wait(2.5f);
-        Assert.False(Game.Find<Button>("Back").interactable);
+        var grid = Game.Find<TextureView>("OldPainting").touchPos;
+        Assert.Equal(0f, grid.ChickComplete());
+        Host.Click("Rainbow");
+        Host.Drag(new Vector2(100, 700), new Vector2(400, 700), 5);
+        Assert.Equal(0.25f, grid.ChickComplete());
         Host.Click("Color_Red");
         Game.PaintPart(0);
         Host.Wait(4);
@@ -122,6 +129,7 @@ public class PaintingTests
         Host.Wait(0.5f);
         Assert.Equal("3", Game.Find<Text>("AllPng").text);
         Assert.Equal("1", Game.Find<Text>("CurPng").text);
+        Assert.False(Game.Find<Toggle>("OnlyFavorite").interactable);
         Host.Click("PrevPng");
         Assert.Equal("3", Game.Find<Text>("CurPng").text);
         Host.Click("NextPng");
@@ -192,6 +200,12 @@ public class PaintingTests
         Assert.Equal(start, hand.position);
         var mask = (Texture2D)Game.Find<RawImage>("DrawMask").texture;
         Assert.Contains(mask.GetPixels(), c => c.a > 0);
+        Host.Click("Leave");
+        Host.Wait(3);
+        Host.Click("HDMouse");
+        Host.Wait(0.05f);
+        mask = (Texture2D)Game.Find<RawImage>("DrawMask").texture;
+        Assert.DoesNotContain(mask.GetPixels(), c => c.a > 0);
     }
 
     [Fact]

@@ -35,6 +35,7 @@ public class PickerTests
         Assert.True(MusicMgr.instance.bgmAudioSource.isPlaying);
         Assert.Equal("bgm", MusicMgr.instance.bgmAudioSource.clip.name);
         Assert.Single(AndroidJavaObject.calls, c => c.data == "appUnityInitAfter");
+        Assert.DoesNotContain(Engine.log, l => l.StartsWith("Exception"));
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -113,6 +114,27 @@ public class RulesTests
         }
         Assert.False(Directory.Exists(folder));
         Assert.Equal(1, PlayerPrefs.GetInt("HDCat"));
+    }
+
+    [Fact]
+    public void TheNewestSaveLeadsWhateverTheFileOrderAndDeletingKeepsOtherPreviews()
+    {
+        NewPlayer();
+        var res = new LoadRes();
+        string root = Path.Combine(Application.persistentDataPath, "PaintTexture");
+        Directory.CreateDirectory(Path.Combine(root, "HDMouse"));
+        Directory.CreateDirectory(Path.Combine(root, "HDLong"));
+        foreach (var name in new[] { "HDMouse_4.png", "0new_HDMouse.png", "HDMouse_2.png", "HDMouse_3_favorite.png" })
+            File.WriteAllBytes(Path.Combine(root, "HDMouse", name), Filled(2, 2, Color.red).EncodeToPNG());
+        File.WriteAllBytes(Path.Combine(root, "HDLong", "0new_HDLong.png"), Filled(2, 2, Color.red).EncodeToPNG());
+        Run(res.LocalPng(new List<string> { "HDMouse", "HDLong" }));
+        Assert.Equal("0new_HDMouse.png", res.textureDir["HDMouse"].name);
+        Run(res.GetHistoryList("HDMouse"));
+        Assert.Equal(new[] { "0new_HDMouse.png", "HDMouse_2.png", "HDMouse_3_favorite.png", "HDMouse_4.png" }, res.HistoryList.Select(t => t.name));
+        foreach (var tex in res.HistoryList.ToArray())
+            Run(res.ClearPng("HDMouse", tex, all => { }));
+        Assert.DoesNotContain("HDMouse", res.textureDir.Keys);
+        Assert.Equal("0new_HDLong.png", res.textureDir["HDLong"].name);
     }
 
     [Fact]
