@@ -16,11 +16,13 @@ public class DrawMask : MonoBehaviour
 
     private bool inMove = false;
 
+    private RawImage rawImage;
+
     private void Awake()
     {
         instance = this;
         // Draws into its own copy, so every opening starts with a blank mask.
-        RawImage rawImage = GetComponent<RawImage>();
+        rawImage = GetComponent<RawImage>();
         rawImage.texture = Instantiate(rawImage.texture);
     }
 
@@ -38,7 +40,7 @@ public class DrawMask : MonoBehaviour
         }
         List<Vector2> line = lines[lines.Count - 1];
         line.Add(pathPos);
-        Texture2D texture = GetComponent<RawImage>().texture as Texture2D;
+        Texture2D texture = rawImage.texture as Texture2D;
         if (texture == null)
         {
             return;

@@ -409,10 +409,10 @@ public class LoadRes
             DirectoryInfo dir2 = new DirectoryInfo(path);
             var files = dir2.GetFiles();
             Array.Sort(files, (a, b) => string.CompareOrdinal(a.Name, b.Name));
-            Debug.LogError("path_N: " + dir2.GetFiles().Length);
-            if (dir2.GetFiles().Length == 0)
+            Debug.LogError("path_N: " + files.Length);
+            if (files.Length == 0)
                 continue;
-            for (int i = 0; i < dir2.GetFiles().Length; i++)
+            for (int i = 0; i < files.Length; i++)
             {
                 if (files[i].Name.Remove(0, files[i].Name.Length - 3) == "png")
                 {
