@@ -170,7 +170,7 @@ public class SpriteMake : MonoBehaviour
 
     public void SetObjAnimation(int n)
     {
-        string name = "";
+        string name = null;
         switch (n)
         {
             case 1:
@@ -548,8 +548,7 @@ public class SpriteMake : MonoBehaviour
         // recursive call.
         if (TextureRes.SpriteInfos[_CurSprite].name.StartsWith("z_"))
         {
-            ChangeSpriteRenender();
-            return false;
+            return ChangeSpriteRenender();
         }
         return true;
     }

@@ -156,10 +156,13 @@ public class TextureResMgr
 			InitePng();
 		}
 		//缩放比例与选择的Sprite资源一致，
+		Texture2D cropTexture = newTexture;
 		newTexture = ScaleTexture(newTexture, spriteInfos[nSprite].width, spriteInfos[nSprite].height);
 		curPng.SetPixels(spriteInfos[nSprite].x, spriteInfos[nSprite].y,
 						spriteInfos[nSprite].width, spriteInfos[nSprite].height,
 						newTexture.GetPixels());
+		GameObject.DestroyImmediate(cropTexture);
+		GameObject.DestroyImmediate(newTexture);
 		newTexture = null;
 		curPng.Apply();
 
@@ -213,24 +216,29 @@ public class TextureResMgr
 
 	public void SetCurSprite(int n, Rect rect, Texture2D paintImage = null, Texture2D limiteImage = null)
 	{
-
-		//填充的图标去除颜色，做Alpha处理
-		Texture2D newlimiteImage = ScaleTexture(limiteImage, paintImage.width, paintImage.height);
-		Color[] paint = paintImage.GetPixels();
-		Color[] limit = newlimiteImage.GetPixels();
-		Color[] dataColor = new Color[paint.Length];
-		for (int i = 0; i < dataColor.Length; i++)
+		// Only storing a painting (n = 1) needs the images; reset and delete run without them.
+		Texture2D texture = null;
+		if (paintImage != null && limiteImage != null)
 		{
-			// The painted RGB is kept, but alpha comes from the outline mask, so paint outside the
-			// shape becomes transparent.
-			dataColor[i] = new Color(paint[i].r, paint[i].g, paint[i].b, 1) * new Color(1, 1, 1, limit[i].a);
-		}
+			//填充的图标去除颜色，做Alpha处理
+			Texture2D newlimiteImage = ScaleTexture(limiteImage, paintImage.width, paintImage.height);
+			Color[] paint = paintImage.GetPixels();
+			Color[] limit = newlimiteImage.GetPixels();
+			GameObject.DestroyImmediate(newlimiteImage);
+			Color[] dataColor = new Color[paint.Length];
+			for (int i = 0; i < dataColor.Length; i++)
+			{
+				// The painted RGB is kept, but alpha comes from the outline mask, so paint outside the
+				// shape becomes transparent.
+				dataColor[i] = new Color(paint[i].r, paint[i].g, paint[i].b, 1) * new Color(1, 1, 1, limit[i].a);
+			}
 
-		Texture2D texture = new Texture2D(paintImage.width, paintImage.height);
-		texture.SetPixels(dataColor);
-		texture.Apply();
-		// n = 0 resets the canvas, -1 clears the current slot, 1 stores the painting in the
-		// current slot and moves on; other values only build the masked texture.
+			texture = new Texture2D(paintImage.width, paintImage.height);
+			texture.SetPixels(dataColor);
+			texture.Apply();
+		}
+		// n = 0 resets the canvas, -1 clears the last stored slot and steps back to it, 1 stores the
+		// painting in the current slot and moves on; other values only build the masked texture.
 		switch (n)
 		{
 
@@ -239,16 +247,20 @@ public class TextureResMgr
 				nCurSprite = 0;
 				break;
 			case -1:
-				DeleteTextureInPng(nCurSprite);
-				nCurSprite--;
+				// DeleteTextureInPng steps the cursor back itself.
+				DeleteTextureInPng(nCurSprite - 1);
 				break;
 			case 1:
 				//b保存每个形状的像素
 				SaveTextureInPng(nCurSprite, texture, rect);
 
 				nCurSprite++;
+				// "z_" parts are copied up front and never painted, so their slots are passed over.
+				while (nCurSprite < spriteInfos.Count && spriteInfos[nCurSprite].name.StartsWith("z_"))
+					nCurSprite++;
 				break;
 		}
+		GameObject.DestroyImmediate(texture);
 	}
 
 

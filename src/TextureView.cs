@@ -94,6 +94,7 @@ public class TextureView : MonoBehaviour
 
     public void SelectColor(Transform button, Color color)
     {
+        removeTouch = false;
         SetBrushColor(color);
         SelectColor(false);
     }
@@ -242,6 +243,7 @@ public class TextureView : MonoBehaviour
         // Example: a 64x64 texture at size 30 gives about 2.13 pixels.
         _brushLerpSize = (_defaultBrushTex.width + _defaultBrushTex.height) / 2f / _brushSize;
         _lastPoint = Vector2.zero;
+        Destroy(_clearBrushMat);
         _clearBrushMat = new Material(_clearBrushShader);
         // Stores screen size in SetSize units; Paint multiplies back by SetSize to get pixel
         // bounds.
@@ -272,6 +274,7 @@ public class TextureView : MonoBehaviour
     //初始化贴图
     public void SetInit()
     {
+        Destroy(_clearBrushMat);
         _clearBrushMat = new Material(_clearBrushShader);
         _screenWidth = Screen.width;
         _screenHeight = Screen.height;
@@ -291,6 +294,7 @@ public class TextureView : MonoBehaviour
         mostLikelyTexture.ReadPixels(new Rect(0, 0, _renderTex.width, _renderTex.height), 0, 0);
         mostLikelyTexture.Apply();
         Color[] colors = mostLikelyTexture.GetPixels();
+        Destroy(mostLikelyTexture);
         ushort[] Ranks = new ushort[256];
         ushort[] Ghanks = new ushort[256];
         ushort[] Blanks = new ushort[256];
@@ -300,9 +304,9 @@ public class TextureView : MonoBehaviour
         int count_B = 0;
         for (int i = 0; i < colors.Length; i++)
         {
-            // Pixels are summed in runs of 256 consecutive pixels, one bucket per run; the fixed
-            // 256-entry arrays limit this to textures of at most 65,536 pixels.
-            IID = (i / 256);
+            // Pixels are summed in 256 runs of consecutive pixels, one bucket per run, whatever the
+            // texture's size.
+            IID = (int)((long)i * 256 / colors.Length);
             // Adding 0.1 and truncating counts a channel only when it is close to full (above
             // 0.9).
             Ranks[IID] += (ushort)((colors[i].r) + 0.1f);
@@ -330,8 +334,9 @@ public class TextureView : MonoBehaviour
             }
         }
 
-        // Integer division, so this is 1 only when there are no blue buckets and at least one red.
-        int areaPer = count_R / (count_R + count_B);
+        // Integer division, so this is 1 only when there are no blue buckets and at least one red;
+        // 0 when there are neither.
+        int areaPer = count_R + count_B > 0 ? count_R / (count_R + count_B) : 0;
     }
 
     public void RenederToSprite(out Sprite nowSprite)
@@ -366,6 +371,7 @@ public class TextureView : MonoBehaviour
 
     public void UpdateBrushMaterial()
     {
+        Destroy(_paintBrushMat);
         _paintBrushMat = new Material(_paintBrushShader);
         _paintBrushMat.SetTexture("_BrushTex", _defaultBrushTex);
         _paintBrushMat.SetTexture("_LimitTex", tex);

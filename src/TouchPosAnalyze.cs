@@ -91,15 +91,14 @@ public class TouchPosAnalyze
         int n;
         for (int i = 0; i < cl.Length; i++)
         {
-            // Maps pixel i, counted row-major inside rect, to a grid cell; the row part is
-            // multiplied by hightCell, so it matches row*widthCell only when the grid is square.
+            // Maps pixel i, counted row-major inside rect, to grid cell column + row * widthCell.
             n = (int)((float)(widthCell * (i % (int)rect.width)) / (float)((int)rect.width))
-              + (int)((float)(hightCell * (i / ((int)rect.width))) / (float)((int)rect.height)) * hightCell;
+              + (int)((float)(hightCell * (i / ((int)rect.width))) / (float)((int)rect.height)) * widthCell;
             ci[n] += cl[i].a;
         }
 
-        // The cell area is taken from rect.height / widthCell, so it also assumes a square grid.
-        int nWidthMax = (int)((rect.width / (widthCell)) * (rect.height / widthCell));
+        // The cell area: the cell's width times its height.
+        int nWidthMax = (int)((rect.width / (widthCell)) * (rect.height / hightCell));
         for (int i = 0; i < cellComplete.Count; i++)
         {
             // Cells whose alpha sum is under completeRatio of the cell area are ignored (0); the
@@ -113,15 +112,15 @@ public class TouchPosAnalyze
                 cellComplete[i] = -1;
             }
         }
-        // This is the same list, not a copy, so cells changed earlier in the loop affect the
-        // neighbour checks for later cells.
-        List<int> checkComplete = cellComplete;
+        // A copy, so cells changed earlier in the loop do not affect the neighbour checks for
+        // later cells.
+        List<int> checkComplete = new List<int>(cellComplete);
         for (int i = 0; i < cellComplete.Count; i++)
         {
             //对边缘赋值
             if (checkComplete[i] == -1)
             {
-                if (i % widthCell != 0 && i % (widthCell + 1) != 0)
+                if (i % widthCell != 0 && i % widthCell != widthCell - 1)
                 {
                     if (i - widthCell > 0 && i + widthCell < widthCell * hightCell)//x边界
                     {

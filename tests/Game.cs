@@ -11,7 +11,7 @@ public static class Game
 {
     public static string Data;
 
-    public static void Start(float seconds = 3, string data = null)
+    public static void Start(float seconds = 3, string data = null, string resources = null)
     {
         // The game's statics outlive a scene, as in one Unity player; each test starts a new player.
         ModleMaker.instances = new ModleMaker[2];
@@ -23,7 +23,7 @@ public static class Game
         FontChange.nLan = 0;
         Data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Engine.printLog = false;
-        Scene.Build(Data, Host.Resources());
+        Scene.Build(Data, resources ?? Host.Resources());
         Host.Wait(seconds);
     }
 

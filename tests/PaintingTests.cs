@@ -35,6 +35,31 @@ public class PaintingTests
         Assert.True(File.Exists(Path.Combine(Game.Folder("HDMouse"), "0new_HDMouse.png")));
         Assert.Equal("HDMouse_over", MusicMgr.instance.peopleAudioSource.clip.name);
         Assert.Equal(-1110f, GameObject.Find("Step").transform.localPosition.x, 1);
+
+        // A "z_" part between two painted parts is skipped, and its slot keeps its art.
+        string resources = Path.Combine(Path.GetTempPath(), "game-res-" + Guid.NewGuid().ToString("N"));
+        foreach (var file in Directory.GetFiles(Host.Resources(), "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(resources, Path.GetRelativePath(Host.Resources(), file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        string atlas = Path.Combine(resources, "HDMouse", "HDMouse_tex.json");
+        var json = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(atlas));
+        var head = json["SubTexture"][1];
+        json["SubTexture"].AsArray().RemoveAt(1);
+        json["SubTexture"].AsArray().Insert(2, head);
+        File.WriteAllText(atlas, json.ToJsonString());
+        Game.Start(3, null, resources);
+        Game.OpenPainting();
+        Game.PaintPart(0);
+        Host.Wait(4);
+        Assert.Contains(Engine.log, l => l.StartsWith("Error:  curTextureRect  xMax: 1799"));
+        Game.PaintPart(1);
+        Host.Wait(4);
+        var res = TextureResMgr.instance;
+        Assert.Equal(res.mainTexture.GetPixels(100, 100, 1, 1)[0], res.CurPng.GetPixels(100, 100, 1, 1)[0]);
+        Assert.NotEqual(0f, res.CurPng.GetPixels(700, 700, 1, 1)[0].a);
     }
 
     [Fact]
@@ -79,12 +104,20 @@ public class PaintingTests
         Host.Click("Rainbow");
         Host.Drag(new Vector2(100, 700), new Vector2(400, 700), 5);
         Assert.Equal(0.25f, grid.ChickComplete());
+        var view = Game.Find<TextureView>("OldPainting");
+        Host.Click("Eraser");
+        view.SelectColor(GameObject.Find("Color_Red").transform, Color.red);
+        Host.Drag(new Vector2(500, 700), new Vector2(800, 700), 5);
+        Assert.Equal(0.5f, grid.ChickComplete());
         Host.Click("Color_Red");
         Game.PaintPart(0);
         Host.Wait(4);
         Assert.Contains(Engine.log, l => l.StartsWith("Error:  curTextureRect  xMax: 1799"));
         Assert.Equal(-80f, GameObject.Find("Color_Red").transform.localPosition.x, 1);
         Assert.Equal(0f, GameObject.Find("Eraser").transform.localPosition.x, 1);
+        // The colour count reads a screen-sized canvas, even an empty one.
+        view.SetInit();
+        view.ColorAnalyze();
     }
 
     [Fact]

@@ -40,15 +40,27 @@ public class RulesTests
         touch.ChickPosRect(new Vector2(25, 15));
         touch.ChickPosRect(new Vector2(0, 25));
         Assert.Equal(0f, touch.ChickComplete());
-        touch.ChickPosRect(new Vector2(15, 5));
         touch.ChickPosRect(new Vector2(15, 15));
-        Assert.Equal(2f / 12, touch.ChickComplete(), 4);
+        Assert.Equal(0f, touch.ChickComplete());
+        // Eleven edge cells are tracked, the right column among them; the four inner ones are not.
+        touch.ChickPosRect(new Vector2(15, 5));
+        touch.ChickPosRect(new Vector2(35, 25));
+        Assert.Equal(2f / 11, touch.ChickComplete(), 4);
         touch.RemovePosRect(new Vector2(15, 5));
-        Assert.Equal(1f / 12, touch.ChickComplete(), 4);
+        Assert.Equal(1f / 11, touch.ChickComplete(), 4);
         touch.ResetComplete();
         Assert.Equal(0f, touch.ChickComplete());
         touch.InitComplete();
         Assert.Equal(-1f, touch.ChickComplete());
+
+        // A grid four cells wide and two high: the blank top-right cell is not tracked.
+        var wide = Filled(40, 20, Color.white);
+        wide.SetPixels(30, 10, 10, 10, new Color[100]);
+        touch = new TouchPosAnalyze(new Rect(0, 0, 40, 20), 4, 2, 0.5f);
+        touch.IniteTexturePos(wide);
+        touch.ChickPosRect(new Vector2(5, 5));
+        touch.ChickPosRect(new Vector2(35, 15));
+        Assert.Equal(1f / 7, touch.ChickComplete(), 4);
     }
 
     [Fact]
@@ -77,10 +89,21 @@ public class RulesTests
         Assert.Equal(0f, res.CurPng.GetPixels(100, 700, 1, 1)[0].a);
         Assert.Same(res.CurPng, raw.texture);
 
-        res.SetCurSprite(1, new Rect(120, 607, 720, 404), Filled(960, 540, Color.blue), Filled(1920, 1080, Color.white));
+        var rect = new Rect(120, 607, 720, 404);
+        res.SetCurSprite(1, rect, Filled(960, 540, Color.blue), Filled(1920, 1080, Color.white));
         Assert.Equal(Color.blue, res.CurPng.GetPixels(100, 700, 1, 1)[0]);
         Assert.Equal(0f, res.CurPng.GetPixels(700, 700, 1, 1)[0].a);
         res.DeleteTextureInPng(0);
+        Assert.Equal(0f, res.CurPng.GetPixels(100, 700, 1, 1)[0].a);
+
+        // Delete (-1) and reset (0) take no images; delete clears the last stored slot only.
+        res.SetCurSprite(1, rect, Filled(960, 540, Color.blue), Filled(1920, 1080, Color.white));
+        res.SetCurSprite(-1, rect);
+        Assert.Equal(0f, res.CurPng.GetPixels(100, 700, 1, 1)[0].a);
+        res.SetCurSprite(1, rect, Filled(960, 540, Color.green), Filled(1920, 1080, Color.white));
+        Assert.Equal(Color.green, res.CurPng.GetPixels(100, 700, 1, 1)[0]);
+        res.SetCurSprite(0, rect);
+        Assert.Equal(0f, res.CurPng.GetPixels(100, 100, 1, 1)[0].a);
         Assert.Equal(0f, res.CurPng.GetPixels(100, 700, 1, 1)[0].a);
     }
 
