@@ -61,20 +61,22 @@ public class AnimationPlay
 		{
 			return;
 		}
-		// If the name is missing, the callback runs at once. If a "complete" event then fires, it
-		// can run again from OnComplete.
+		// If the name is missing, the callback runs at once and nothing plays, so it is not kept for
+		// a later "complete" event.
 		if (action != null && !haveAnimation(playName))
 		{
 			action();
+			return;
 		}
 		paintArmature.animation.Play(playName, ntime);
 		limitArmature.animation.Play(playName, ntime);
 		actionOnComplete = action;
 		if (action != null)
 		{
-			// Listeners are added on every call with a callback and are never removed, so they
-			// pile up across calls. OnComplete clearing actionOnComplete keeps each callback to
-			// one run.
+			// The listener is removed before it is added, so each armature holds it once.
+			// OnComplete clearing actionOnComplete keeps each callback to one run.
+			paintArmature.RemoveDBEventListener("complete", OnComplete);
+			limitArmature.RemoveDBEventListener("complete", OnComplete);
 			paintArmature.AddDBEventListener("complete", OnComplete);
 			limitArmature.AddDBEventListener("complete", OnComplete);
 		}
@@ -203,9 +205,9 @@ public class AnimationPlay
 				paintArmature.animation.Play("am_07", 1);
 				paintArmature.transform.DOPause();
 				paintArmature.transform.DOMove(new Vector3(pos.x, pos.y, paintArmature.transform.position.z), time).SetEase(Ease.Linear);
-				// This play replaces "am_07" at once, and it loops every 0.5 s of travel time
-				// instead of 0.67 s.
-				paintArmature.animation.Play(playName, (int)(time / 0.5f + 0.01f));
+				// This play restarts "am_07" at once, looping every 0.5 s of travel time instead of
+				// 0.67 s.
+				paintArmature.animation.Play("am_07", (int)(time / 0.5f + 0.01f));
 			}
 		}
 	}

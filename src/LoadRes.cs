@@ -135,8 +135,8 @@ public class LoadRes
     }
     /// <summary>
     /// Renames both the texture and its file by inserting "_favorite" before the last dot, e.g.
-    /// "cat_3.png" becomes "cat_3_favorite.png". The texture name is changed before the move, so a
-    /// failed move leaves it out of step with the disk.
+    /// "cat_3.png" becomes "cat_3_favorite.png". The texture name is changed only once the move has
+    /// succeeded, so it stays in step with the disk.
     /// </summary>
     public void SetFavorite(string pngsName, Texture2D tmpTex)
     {
@@ -145,8 +145,8 @@ public class LoadRes
         {
 
             var newName = tmpTex.name.Insert(tmpTex.name.LastIndexOf('.'), "_favorite");
-            tmpTex.name = newName;
             file.MoveTo(Path.Combine(PathURL + pngsName + "/" + newName));
+            tmpTex.name = newName;
             Debug.LogWarning("rename sucess");
         }
         catch (Exception ex)
@@ -156,7 +156,7 @@ public class LoadRes
     }
     /// <summary>
     /// Strips every "_favorite" from the name and renames the file to match; again the texture name
-    /// changes even if the move fails.
+    /// changes only after the move.
     /// </summary>
     public void ChanelFavorite(string pngsName, Texture2D tmpTex)
     {
@@ -167,9 +167,9 @@ public class LoadRes
                 tmpTex.name,
                 "_favorite",
                 string.Empty);
-            tmpTex.name = newName;
             file.MoveTo(Path.Combine(PathURL + pngsName + "/"
                 + newName));
+            tmpTex.name = newName;
             Debug.LogWarning("rename sucess");
         }
         catch (Exception ex)
@@ -265,6 +265,10 @@ public class LoadRes
             // 2 renames "0new_cat.png" to "cat_3.png", and a favourite newest file keeps its
             // suffix as "cat_3_favorite.png".
             int tmpInt = PlayerPrefs.GetInt(pngName) + 1;
+            // Passes over numbers already taken, e.g. by favourites kept when all artworks were
+            // cleared, so the rename never meets an existing file.
+            while (File.Exists(path + pngName + "_" + tmpInt + ".png") || File.Exists(path + pngName + "_" + tmpInt + "_favorite.png"))
+                tmpInt++;
             DirectoryInfo dir2 = new DirectoryInfo(path);
             string srcName = path + "0new_" + pngName + ".png";
             string dstName = path + pngName + "_" + tmpInt + ".png";
@@ -292,7 +296,7 @@ public class LoadRes
         }
         // The new image is always written as the plain "0new_" name, so a fresh save is never a
         // favourite.
-        FileStream file2 = File.Open(path + "0new_" + pngName + ".png", FileMode.OpenOrCreate);
+        FileStream file2 = File.Open(path + "0new_" + pngName + ".png", FileMode.Create);
         BinaryWriter writer = new BinaryWriter(file2);
         writer.Write(bytes);
         file2.Close();
@@ -348,7 +352,7 @@ public class LoadRes
             if (item.Name == "Unity")
                 continue;
             string name = "0new_" + item.Name;
-            path = PathURL + name + "/";
+            path = PathURL + item.Name + "/";
             Debug.LogWarning("path3: " + path);
             path = path + name + ".png";
             Debug.LogWarning("path: " + path);

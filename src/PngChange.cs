@@ -113,8 +113,8 @@ public class PngChange : MonoBehaviour
                     ChangeNextPng();
                     return;
                 }
-                // With no favourites left, undoes the step and stays put.
-                nowPng++;
+                // With no favourites left, undoes the step (and its wrap) and stays put.
+                nowPng = (nowPng + 1) % LoadRes.instance.HistoryList.Count;
                 return;
             }
 
@@ -265,7 +265,7 @@ public class PngChange : MonoBehaviour
                     ChangeBeforePng();
                     return;
                 }
-                nowPng--;
+                nowPng = (nowPng + LoadRes.instance.HistoryList.Count - 1) % LoadRes.instance.HistoryList.Count;
                 return;
             }
         }

@@ -149,10 +149,10 @@ public class Unity_Player : MonoBehaviour
 			ModleMaker.instance.verPlayer.SetActive(true);
 			ModleMaker.instance.verPlayer.GetComponent<Verification>().correctFunction = josnData.actionName;
 
-			// Handlers are added with +=. Verification clears them in OnDisable, so each request
-			// leaves exactly one subscription.
-			ModleMaker.instance.verPlayer.GetComponent<Verification>().correctAction += CorrectFunctionName;
-			ModleMaker.instance.verPlayer.GetComponent<Verification>().uncorrectAction += UncorrectFunctionName;
+			// Handlers are set, not added, so a request made while the gate is still shown leaves
+			// exactly one subscription; Verification clears them in OnDisable.
+			ModleMaker.instance.verPlayer.GetComponent<Verification>().correctAction = CorrectFunctionName;
+			ModleMaker.instance.verPlayer.GetComponent<Verification>().uncorrectAction = UncorrectFunctionName;
 		}
 
 		if (josnData.numStr == "appUnlockTemplate")

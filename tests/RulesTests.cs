@@ -137,6 +137,12 @@ public class RulesTests
         }
         Assert.False(Directory.Exists(folder));
         Assert.Equal(1, PlayerPrefs.GetInt("HDCat"));
+
+        // A number already taken is passed over, so the previous newest is kept.
+        res.SavePngInLocal("HDCat", Filled(4, 4, Color.red));
+        File.Copy(Path.Combine(folder, "0new_HDCat.png"), Path.Combine(folder, "HDCat_2.png"));
+        res.SavePngInLocal("HDCat", Filled(4, 4, Color.blue));
+        Assert.Equal(new[] { "0new_HDCat.png", "HDCat_2.png", "HDCat_3.png" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
     }
 
     [Fact]
@@ -158,6 +164,9 @@ public class RulesTests
             Run(res.ClearPng("HDMouse", tex, all => { }));
         Assert.DoesNotContain("HDMouse", res.textureDir.Keys);
         Assert.Equal("0new_HDLong.png", res.textureDir["HDLong"].name);
+        // Without names, each folder's newest save is read.
+        Run(res.LocalPng());
+        Assert.Equal("0new_HDLong.png", res.textureDir["0new_HDLong"].name);
     }
 
     [Fact]

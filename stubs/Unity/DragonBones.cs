@@ -32,6 +32,11 @@ namespace DragonBones
             list.Add(listener);
         }
 
+        public void RemoveDBEventListener(string type, ListenerDelegate<EventObject> listener)
+        {
+            if (listeners.TryGetValue(type, out var list)) list.Remove(listener);
+        }
+
         internal void Dispatch(string type, string animationName)
         {
             if (!listeners.TryGetValue(type, out var list)) return;
