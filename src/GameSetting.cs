@@ -82,10 +82,10 @@ public class GameSetting : MonoBehaviour
 	public void ClearAllPngs()
 	{
 		verificationObj.SetActive(value: true);
-		// Handlers are added on every request and never removed, so repeated requests make the
-		// clear run several times.
-		verificationObj.GetComponent<Verification>().correct += ClearAllPngsVerification;
-		verificationObj.GetComponent<Verification>().uncorrect += VerificationChanel;
+		// Handlers are set, not added, so a request made while the gate is still shown leaves one;
+		// Verification clears them when it closes.
+		verificationObj.GetComponent<Verification>().correct = ClearAllPngsVerification;
+		verificationObj.GetComponent<Verification>().uncorrect = VerificationChanel;
 	}
 
 	private void ClearAllPngsVerification()

@@ -188,6 +188,7 @@ public class PickerTests
         Host.Wait(1);
         Assert.Equal(2, Directory.GetFiles(Game.Folder("HDMouse")).Length);
         Host.Click("ClearAll");
+        Host.Click("ClearAll");
         Host.Click("Answer_2");
         Host.Wait(1);
         Assert.True(new[] { "HDMouse_2_favorite.png" }.SequenceEqual(Directory.GetFiles(Game.Folder("HDMouse")).Select(Path.GetFileName)), string.Join("\n", Engine.log));
