@@ -563,6 +563,11 @@ public class SpriteMake : MonoBehaviour
             PaintOver();
             return false;
         }
+        // Back passes over "z_" parts as well, down to the first part.
+        if (_CurSprite > 0 && TextureRes.SpriteInfos[_CurSprite].name.StartsWith("z_"))
+        {
+            return ChangeSpriteBeforeRenender();
+        }
         return true;
     }
 

@@ -184,7 +184,11 @@ public class TextureResMgr
 
 	public void DeleteTextureInPng(int nSprite)
 	{
-		nCurSprite--;
+		// "z_" parts are never painted, so the painted part before them is cleared, and the cursor
+		// returns to it.
+		while (nSprite > 0 && spriteInfos[nSprite].name.StartsWith("z_"))
+			nSprite--;
+		nCurSprite = nSprite;
 		Debug.LogWarning("DeleteTextureInPng");
 		// A new array is all transparent, so this blanks the sprite's slot on the canvas.
 		Color[] emptyColor = new Color[spriteInfos[nSprite].width * spriteInfos[nSprite].height];

@@ -55,6 +55,13 @@ public class PaintingTests
         Game.PaintPart(0);
         Host.Wait(4);
         Assert.Contains(Engine.log, l => l.StartsWith("Error:  curTextureRect  xMax: 1799"));
+        Host.Drag(new Vector2(1060, 700), new Vector2(1400, 700), 5);
+        Host.Wait(2.2f);
+        Host.Click("Back");
+        Host.Wait(4);
+        Assert.Equal("Error:  curTextureRect  xMax: 839 xMin: 120 yMax: 1011 yMin: 607", Engine.log.Last(l => l.Contains("curTextureRect")));
+        Game.PaintPart(0);
+        Host.Wait(4);
         Game.PaintPart(1);
         Host.Wait(4);
         var res = TextureResMgr.instance;
