@@ -37,10 +37,10 @@ public class PaintingTests
         Assert.Equal(-1110f, GameObject.Find("Step").transform.localPosition.x, 1);
 
         // A "z_" part between two painted parts is skipped, and its slot keeps its art.
-        string resources = Path.Combine(Path.GetTempPath(), "game-res-" + Guid.NewGuid().ToString("N"));
-        foreach (var file in Directory.GetFiles(Host.Resources(), "*", SearchOption.AllDirectories))
+        string shipped = Host.Resources(), resources = Path.Combine(Path.GetTempPath(), "game-res-" + Guid.NewGuid().ToString("N"));
+        foreach (var file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
         {
-            string copy = Path.Combine(resources, Path.GetRelativePath(Host.Resources(), file));
+            string copy = Path.Combine(resources, Path.GetRelativePath(shipped, file));
             Directory.CreateDirectory(Path.GetDirectoryName(copy));
             File.Copy(file, copy);
         }
