@@ -83,11 +83,11 @@ public class ChangeScene : MonoBehaviour
 		{
 			if (i != nUI)
 			{
-				uis[i].SetActive(value: false);
+				uis[i].SetActive(false);
 			}
 			else
 			{
-				uis[i].SetActive(value: true);
+				uis[i].SetActive(true);
 			}
 		}
 	}

@@ -18,7 +18,7 @@ public class FontChange : MonoBehaviour
 		SetFont(nLan);
 		// Each enabled text subscribes one SetFont delegate. OnDisable removes an equal delegate,
 		// because equality uses target and method.
-		ChangeAction = (System.Action<int>)Delegate.Combine(ChangeAction, new System.Action<int>(SetFont));
+		ChangeAction += SetFont;
 	}
 
 	private void SetFont(int nType)
@@ -30,6 +30,6 @@ public class FontChange : MonoBehaviour
 
 	private void OnDisable()
 	{
-		ChangeAction = (System.Action<int>)Delegate.Remove(ChangeAction, new System.Action<int>(SetFont));
+		ChangeAction -= SetFont;
 	}
 }

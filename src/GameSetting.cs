@@ -35,8 +35,8 @@ public class GameSetting : MonoBehaviour
 		canvas = GameObject.Find("Canvas").GetComponent<CanvasScaler>();
 		// Canvas width in reference units at 1080 height. For example, 1920x1080 gives 1920, and
 		// the panel is placed 100 units in from the left edge.
-		nowWidth = (int)((float)Screen.width * (1080f / (float)Screen.height));
-		base.transform.localPosition = new Vector3(-nowWidth / 2 + 100, base.transform.localPosition.y, base.transform.localPosition.z);
+		nowWidth = (int)(Screen.width * (1080f / Screen.height));
+		transform.localPosition = new Vector3(-nowWidth / 2 + 100, transform.localPosition.y, transform.localPosition.z);
 		if (!PlayerPrefs.HasKey("language"))
 		{
 			PlayerPrefs.SetInt("language", 0);
@@ -61,14 +61,14 @@ public class GameSetting : MonoBehaviour
 		if (display)
 		{
 			settingPlan.DOLocalMoveY(0f, 0.5f);
-			mark.gameObject.SetActive(value: true);
+			mark.gameObject.SetActive(true);
 			mark.DOColor(new Color(0.3f, 0.3f, 0.3f, 0.6f), 0.5f);
 			ChangeScene.instance.SetFirst();
 		}
 		else
 		{
 			settingPlan.DOLocalMoveY(-1040f, 0.5f);
-			mark.gameObject.SetActive(value: false);
+			mark.gameObject.SetActive(false);
 			mark.DOColor(new Color(0.3f, 0.3f, 0.3f, 0f), 0.5f);
 			ChangeScene.instance.SetEnd();
 		}
@@ -81,7 +81,7 @@ public class GameSetting : MonoBehaviour
 
 	public void ClearAllPngs()
 	{
-		verificationObj.SetActive(value: true);
+		verificationObj.SetActive(true);
 		// Handlers are set, not added, so a request made while the gate is still shown leaves one;
 		// Verification clears them when it closes.
 		verificationObj.GetComponent<Verification>().correct = ClearAllPngsVerification;
@@ -90,7 +90,7 @@ public class GameSetting : MonoBehaviour
 
 	private void ClearAllPngsVerification()
 	{
-		verificationObj.SetActive(value: false);
+		verificationObj.SetActive(false);
 		System.Action funcAction = delegate
 		{
 			ModleMaker.instance.ResetScroll();
@@ -100,7 +100,7 @@ public class GameSetting : MonoBehaviour
 
 	private void VerificationChanel()
 	{
-		verificationObj.SetActive(value: false);
+		verificationObj.SetActive(false);
 	}
 
 	public void SetBGMVolume(Slider slider)
@@ -147,7 +147,7 @@ public class GameSetting : MonoBehaviour
 		// Waits 0.1 s before hiding the language list and retexting, so the toggle change is seen
 		// first. Throws if no FontChange is enabled.
 		yield return new WaitForSeconds(0.1f);
-		DisplayLanguage(isDisplay: false);
+		DisplayLanguage(false);
 		FontChange.ChangeAction(delaySet);
 	}
 

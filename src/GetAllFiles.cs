@@ -15,7 +15,7 @@ public class GetAllFiles : MonoBehaviour
 	private void OnEnable()
 	{
 		// Re-collected on each enable, so children added since the last one are included.
-		fileSelected = base.transform.GetComponentsInChildren<FileSelected>();
+		fileSelected = transform.GetComponentsInChildren<FileSelected>();
 		if (fileSelected.Length != 0)
 		{
 			for (int i = 0; i < fileSelected.Length; i++)

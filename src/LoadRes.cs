@@ -255,7 +255,7 @@ public class LoadRes
             catch (Exception ex)
             {
 
-                Debug.LogError((object)ex);
+                Debug.LogError(ex);
             }
           
         }
@@ -337,7 +337,7 @@ public class LoadRes
             }
             catch (Exception ex)
             {
-                Debug.LogError((object)ex);
+                Debug.LogError(ex);
             }
         }
         DirectoryInfo dir = new DirectoryInfo(path);
@@ -394,7 +394,7 @@ public class LoadRes
             }
             catch (Exception ex)
             {
-                Debug.LogError((object)ex);
+                Debug.LogError(ex);
             }
         }
         DirectoryInfo dir = new DirectoryInfo(path);

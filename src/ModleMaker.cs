@@ -78,10 +78,10 @@ public class ModleMaker : MonoBehaviour
 
         // Aspect ratio relative to 16:9, e.g. 2400x1080 gives about 2.22/1.78 = 1.25, so cells
         // become 687.5 wide.
-        float tmpF = ((float)Screen.width / (float)Screen.height) / 1.7777778f;
+        float tmpF = ((float)Screen.width / Screen.height) / 1.7777778f;
         insSctoll = GameObject.Instantiate(scroll, bg.transform);
         // Height is fixed at 1080 and width follows the screen, e.g. 1920x1080 gives 1920.
-        insSctoll.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f / ((float)Screen.height / (float)Screen.width), 1080f);
+        insSctoll.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f / ((float)Screen.height / Screen.width), 1080f);
         insSctoll.GetComponent<SimpleScrollSnap>().size = new Vector2(tmpF * 550f, 500f);
 
         insSctoll.GetComponent<SimpleScrollSnap>().itemName = itemName;
@@ -101,9 +101,9 @@ public class ModleMaker : MonoBehaviour
         }
         Resources.UnloadUnusedAssets();
 
-        float tmpF = ((float)Screen.width / (float)Screen.height) / 1.7777778f;
+        float tmpF = ((float)Screen.width / Screen.height) / 1.7777778f;
         insSctoll = GameObject.Instantiate(scroll, bg.transform);
-        insSctoll.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f / ((float)Screen.height / (float)Screen.width), 1080f);
+        insSctoll.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f / ((float)Screen.height / Screen.width), 1080f);
         insSctoll.GetComponent<SimpleScrollSnap>().size = new Vector2(tmpF * 550f, 500f);
 
         insSctoll.GetComponent<SimpleScrollSnap>().itemName = itemName;

@@ -56,10 +56,10 @@ public class PointPath : MonoBehaviour
         delaytime = 0.8f;
 
         flow.Play();
-        flow.OnStart(new TweenCallback(DrawMask.instance.StartMove));
-        flow.OnUpdate(new TweenCallback(DrawMask.instance.InMove));
+        flow.OnStart(DrawMask.instance.StartMove);
+        flow.OnUpdate(DrawMask.instance.InMove);
         // Completing one segment starts the next.
-        flow.OnComplete(new TweenCallback(PlayTween));
+        flow.OnComplete(PlayTween);
          
         nTween++;
     }

@@ -105,7 +105,7 @@ public class TextureResMgr
 			for (int j = 0; j < result.width; j++)
 			{
 				// Sampling at j/width puts column 0 on the source's left edge.
-				Color newcolor = source.GetPixelBilinear((float)j / (float)result.width, (float)i / (float)result.height);
+				Color newcolor = source.GetPixelBilinear((float)j / result.width, (float)i / result.height);
 				result.SetPixel(j, i, newcolor);
 			}
 		}

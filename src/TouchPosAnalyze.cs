@@ -92,8 +92,8 @@ public class TouchPosAnalyze
         for (int i = 0; i < cl.Length; i++)
         {
             // Maps pixel i, counted row-major inside rect, to grid cell column + row * widthCell.
-            n = (int)((float)(widthCell * (i % (int)rect.width)) / (float)((int)rect.width))
-              + (int)((float)(hightCell * (i / ((int)rect.width))) / (float)((int)rect.height)) * widthCell;
+            n = (int)((float)(widthCell * (i % (int)rect.width)) / (int)rect.width)
+              + (int)((float)(hightCell * (i / ((int)rect.width))) / (int)rect.height) * widthCell;
             ci[n] += cl[i].a;
         }
 

@@ -77,7 +77,7 @@ public class UiMgr : MonoBehaviour
         if (display)
         {
             // The colour chips only wave once the panel has finished sliding in.
-            colorView.DOLocalMoveX(nowWidth / 2, 0.8f).OnComplete(new TweenCallback(SetAllChooseColorDisplay));
+            colorView.DOLocalMoveX(nowWidth / 2, 0.8f).OnComplete(SetAllChooseColorDisplay);
         }
         else
         {
@@ -152,18 +152,18 @@ public class UiMgr : MonoBehaviour
         MusicMgr.instance.PlayEffect(MusicMgr.AudioClipType.ChooseColor);
         // Enumerating a Transform visits direct children only. The chosen chip pops out to -80 and
         // all others return to 0.
-        foreach (var child in colorView)
+        foreach (Transform child in colorView)
         {
-            ((Transform)child).DOPause();
+            child.DOPause();
             // DOPause first stops any leftover display-wave moves, so they cannot override this
             // selection.
-            if (((Transform)child).GetComponent<RectTransform>() != transform)
+            if (child.GetComponent<RectTransform>() != transform)
             {
-                ((Transform)child).DOLocalMoveX(0, 0.2f);
+                child.DOLocalMoveX(0, 0.2f);
             }
             else
             {
-                ((Transform)child).DOLocalMoveX(-80, 0.2f);
+                child.DOLocalMoveX(-80, 0.2f);
             }
         }
     }
@@ -325,7 +325,7 @@ public class UiMgr : MonoBehaviour
         mark.gameObject.SetActive(true);
         // Fades in over 1 s, fades out over the next second, then deactivates.
         mark.DOColor(new Color(1, 1, 1, 1), 1);
-        mark.DOColor(new Color(1, 1, 1, 0), 1).SetDelay(1).OnComplete(new TweenCallback(DisplayMark));
+        mark.DOColor(new Color(1, 1, 1, 0), 1).SetDelay(1).OnComplete(DisplayMark);
     }
 
     private void DisplayMark()

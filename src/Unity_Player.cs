@@ -207,7 +207,7 @@ public class Unity_Player : MonoBehaviour
 			}
 			
 			// Calls the Java method UnityToPlayer(data, jsonStr). Any failure here is only logged.
-			androidObj.Call("UnityToPlayer", new object[] {data, jsonStr });
+			androidObj.Call("UnityToPlayer", data, jsonStr);
 			
 		}
 		catch(Exception e)
