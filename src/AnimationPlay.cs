@@ -110,11 +110,11 @@ public class AnimationPlay
 		if (paintArmature.animation.HasAnimation(playName))
 		{
 			paintArmature.animation.Stop(null);
-			float num = Vector2.Distance(paintArmature.transform.position, new Vector2(pos.x, pos.y));
+			float distance = Vector2.Distance(paintArmature.transform.position, new Vector2(pos.x, pos.y));
 			// Distance is cut to whole 3-unit steps at 0.67 s each. For example, 7.5 units gives 2
 			// steps, or 1.34 s. Under 3 units gives 0, so nothing moves.
-			time = (int)(num / 3f) * 0.67f;
-			if (!(num < 3f))
+			time = (int)(distance / 3f) * 0.67f;
+			if (!(distance < 3f))
 			{
 				paintArmature.transform.DOPause();
 				paintArmature.transform.DOMove(new Vector3(pos.x, pos.y, paintArmature.transform.position.z), time).OnComplete(StopAnimation).SetEase(Ease.Linear);
@@ -123,20 +123,20 @@ public class AnimationPlay
 				paintArmature.animation.Play(playName, (int)(time / 0.67f + 0.01f));
 				// A "reverse" animation marks art drawn facing the other way, so the flip sign is
 				// inverted.
-				int num2 = 1;
+				int flip = 1;
 				if (haveAnimation("reverse"))
 				{
-					num2 = -1;
+					flip = -1;
 				}
 				// Compares localPosition with a world-space target, which only agrees when the
 				// parent sits at the origin.
 				if (paintArmature.transform.localPosition.x > pos.x)
 				{
-					paintArmature.transform.localScale = new Vector3(num2 * -Mathf.Abs(paintArmature.transform.localScale.x), paintArmature.transform.localScale.y, paintArmature.transform.localScale.z);
+					paintArmature.transform.localScale = new Vector3(flip * -Mathf.Abs(paintArmature.transform.localScale.x), paintArmature.transform.localScale.y, paintArmature.transform.localScale.z);
 				}
 				else
 				{
-					paintArmature.transform.localScale = new Vector3(num2 * Mathf.Abs(paintArmature.transform.localScale.x), paintArmature.transform.localScale.y, paintArmature.transform.localScale.z);
+					paintArmature.transform.localScale = new Vector3(flip * Mathf.Abs(paintArmature.transform.localScale.x), paintArmature.transform.localScale.y, paintArmature.transform.localScale.z);
 				}
 			}
 		}
@@ -158,48 +158,48 @@ public class AnimationPlay
 		else if (haveAnimation("am_06"))
 		{
 			paintArmature.animation.Stop(null);
-			float num3 = Vector2.Distance(paintArmature.transform.position, new Vector2(pos.x, pos.y));
+			float distance = Vector2.Distance(paintArmature.transform.position, new Vector2(pos.x, pos.y));
 			// Same step rule as above, but 1.5 s per 3 units.
-			time = (int)(num3 / 3f) * 1.5f;
-			if (!(num3 < 3f))
+			time = (int)(distance / 3f) * 1.5f;
+			if (!(distance < 3f))
 			{
 				paintArmature.transform.DOPause();
 				paintArmature.transform.DOMove(new Vector3(pos.x, pos.y, paintArmature.transform.position.z), time).OnComplete(StopAnimation).SetEase(Ease.Linear);
 				paintArmature.animation.Play("am_06", (int)(time / 1.5f + 0.01f));
-				int num4 = 1;
+				int flip = 1;
 				if (haveAnimation("reverse"))
 				{
-					num4 = -1;
+					flip = -1;
 				}
 				if (paintArmature.transform.localPosition.x > pos.x)
 				{
-					paintArmature.transform.localScale = new Vector3(num4 * -Mathf.Abs(paintArmature.transform.localScale.x), paintArmature.transform.localScale.y, paintArmature.transform.localScale.z);
+					paintArmature.transform.localScale = new Vector3(flip * -Mathf.Abs(paintArmature.transform.localScale.x), paintArmature.transform.localScale.y, paintArmature.transform.localScale.z);
 				}
 				else
 				{
-					paintArmature.transform.localScale = new Vector3(num4 * Mathf.Abs(paintArmature.transform.localScale.x), paintArmature.transform.localScale.y, paintArmature.transform.localScale.z);
+					paintArmature.transform.localScale = new Vector3(flip * Mathf.Abs(paintArmature.transform.localScale.x), paintArmature.transform.localScale.y, paintArmature.transform.localScale.z);
 				}
 			}
 		}
 		else if (haveAnimation("am_07"))
 		{
-			float num5 = Vector2.Distance(paintArmature.transform.position, new Vector2(pos.x, pos.y));
+			float distance = Vector2.Distance(paintArmature.transform.position, new Vector2(pos.x, pos.y));
 			// Facing is set even when the target is too close to move.
-			time = (int)(num5 / 3f) * 0.67f;
-			int num6 = 1;
+			time = (int)(distance / 3f) * 0.67f;
+			int flip = 1;
 			if (haveAnimation("reverse"))
 			{
-				num6 = -1;
+				flip = -1;
 			}
 			if (paintArmature.transform.localPosition.x > pos.x)
 			{
-				paintArmature.transform.localScale = new Vector3(num6 * -Mathf.Abs(paintArmature.transform.localScale.x), paintArmature.transform.localScale.y, paintArmature.transform.localScale.z);
+				paintArmature.transform.localScale = new Vector3(flip * -Mathf.Abs(paintArmature.transform.localScale.x), paintArmature.transform.localScale.y, paintArmature.transform.localScale.z);
 			}
 			else
 			{
-				paintArmature.transform.localScale = new Vector3(num6 * Mathf.Abs(paintArmature.transform.localScale.x), paintArmature.transform.localScale.y, paintArmature.transform.localScale.z);
+				paintArmature.transform.localScale = new Vector3(flip * Mathf.Abs(paintArmature.transform.localScale.x), paintArmature.transform.localScale.y, paintArmature.transform.localScale.z);
 			}
-			if (!(num5 < 3f))
+			if (!(distance < 3f))
 			{
 				paintArmature.animation.Stop(null);
 				paintArmature.animation.Play("am_07", 1);

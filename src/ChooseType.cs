@@ -57,49 +57,49 @@ public class ChooseType : MonoBehaviour
 	{
 		PlayerPrefs.SetInt($"NowPlan_{ModleMaker.NowIns}", nType);
 		PlayerPrefs.Save();
-		int num = -1;
+		int nButton = -1;
 		nType++;
 		for (int i = 0; i < type_0.Length; i++)
 		{
 			if (nType == type_0[i])
 			{
-				num = 0;
+				nButton = 0;
 			}
 		}
 		for (int j = 0; j < type_1.Length; j++)
 		{
 			if (nType == type_1[j])
 			{
-				num = 1;
+				nButton = 1;
 			}
 		}
 		for (int k = 0; k < type_2.Length; k++)
 		{
 			if (nType == type_2[k])
 			{
-				num = 2;
+				nButton = 2;
 			}
 		}
 		for (int l = 0; l < type_3.Length; l++)
 		{
 			if (nType == type_3[l])
 			{
-				num = 3;
+				nButton = 3;
 			}
 		}
 		// Past the last number in type_3 it wraps to button 0. A number found in no list leaves
-		// num at -1, so the index below fails.
+		// nButton at -1, so the index below fails.
 		if (nType > type_3[type_3.Length - 1])
 		{
-			num = 0;
+			nButton = 0;
 		}
 		for (int m = 0; m < chooseTypeButtons.Length; m++)
 		{
 			chooseTypeButtons[m].DOPause();
 			chooseTypeButtons[m].DOScale(1f, 0.3f);
 		}
-		chooseTypeButtons[num].DOPause();
-		chooseTypeButtons[num].DOScale(1.5f, 0.3f);
+		chooseTypeButtons[nButton].DOPause();
+		chooseTypeButtons[nButton].DOScale(1.5f, 0.3f);
 	}
 
 	public void SetType(int nType)
@@ -109,27 +109,27 @@ public class ChooseType : MonoBehaviour
 			chooseTypeButtons[i].DOPause();
 			chooseTypeButtons[i].DOScale(1f, 0.3f);
 		}
-		int num = -1;
+		int nPanel = -1;
 		switch (nType)
 		{
 		case 0:
-			num = type_0[0];
+			nPanel = type_0[0];
 			break;
 		case 1:
 			// Takes the list's first 1-based number minus one as the panel index. type_0 gets no
 			// subtraction, so its first entry is used as is.
-			num = type_1[0] - 1;
+			nPanel = type_1[0] - 1;
 			break;
 		case 2:
-			num = type_2[0] - 1;
+			nPanel = type_2[0] - 1;
 			break;
 		case 3:
-			num = type_3[0] - 1;
+			nPanel = type_3[0] - 1;
 			break;
 		}
 		chooseTypeButtons[nType].DOPause();
 		chooseTypeButtons[nType].DOScale(1.5f, 0.3f);
-		ScrollSnap.GoToPanel(num);
+		ScrollSnap.GoToPanel(nPanel);
 	}
 
 	private void OnGUI()

@@ -129,11 +129,11 @@ public class GameSetting : MonoBehaviour
 		PlayerPrefs.Save();
 	}
 
-	private IEnumerator SetToggle(int delaySet)
+	private IEnumerator SetToggle(int nLanguage)
 	{
 		for (int k = 0; k < toggles.Length; k++)
 		{
-			if (k != delaySet)
+			if (k != nLanguage)
 			{
 				toggles[k].enabled = false;
 			}
@@ -148,7 +148,7 @@ public class GameSetting : MonoBehaviour
 		// first. Throws if no FontChange is enabled.
 		yield return new WaitForSeconds(0.1f);
 		DisplayLanguage(false);
-		FontChange.ChangeAction(delaySet);
+		FontChange.ChangeAction(nLanguage);
 	}
 
 	private void OnGUI()

@@ -710,7 +710,7 @@ public class SpriteMake : MonoBehaviour
     /// </summary>
     IEnumerator SetBgDisplay(MeshRenderer mesh,TextureResMgr.TextureInfo info, bool isfirst = false)
     {
-        Color[] colors0 = TextureResMgr.instance.mainTexture.GetPixels(info.x, info.y, info.width, info.height);
+        Color[] partColors = TextureResMgr.instance.mainTexture.GetPixels(info.x, info.y, info.width, info.height);
         BgTexture = new Texture2D(TextureResMgr.instance.PngSize, TextureResMgr.instance.PngSize);
         Color[] pixels = BgTexture.GetPixels();
         for (int i = 0; i < pixels.Length; i++)
@@ -721,7 +721,7 @@ public class SpriteMake : MonoBehaviour
 
         if (!paintOver)
         {
-            BgTexture.SetPixels(info.x, info.y, info.width, info.height, colors0);
+            BgTexture.SetPixels(info.x, info.y, info.width, info.height, partColors);
         }
        
         BgTexture.Apply();

@@ -295,39 +295,39 @@ public class TextureView : MonoBehaviour
         mostLikelyTexture.Apply();
         Color[] colors = mostLikelyTexture.GetPixels();
         Destroy(mostLikelyTexture);
-        ushort[] Ranks = new ushort[256];
-        ushort[] Ghanks = new ushort[256];
-        ushort[] Blanks = new ushort[256];
-        ushort[] association = new ushort[256];
-        int IID = 0;
+        ushort[] redCounts = new ushort[256];
+        ushort[] greenCounts = new ushort[256];
+        ushort[] blueCounts = new ushort[256];
+        ushort[] alphaCounts = new ushort[256];
+        int bucket = 0;
         int count_R = 0;
         int count_B = 0;
         for (int i = 0; i < colors.Length; i++)
         {
             // Pixels are summed in 256 runs of consecutive pixels, one bucket per run, whatever the
             // texture's size.
-            IID = (int)((long)i * 256 / colors.Length);
+            bucket = (int)((long)i * 256 / colors.Length);
             // Adding 0.1 and truncating counts a channel only when it is close to full (above
             // 0.9).
-            Ranks[IID] += (ushort)((colors[i].r) + 0.1f);
-            Ghanks[IID] += (ushort)((colors[i].g) + 0.1f);
-            Blanks[IID] += (ushort)((colors[i].b) + 0.1f);
-            association[IID] += (ushort)((colors[i].a) + 0.1f);
+            redCounts[bucket] += (ushort)((colors[i].r) + 0.1f);
+            greenCounts[bucket] += (ushort)((colors[i].g) + 0.1f);
+            blueCounts[bucket] += (ushort)((colors[i].b) + 0.1f);
+            alphaCounts[bucket] += (ushort)((colors[i].a) + 0.1f);
         }
 
         Color[] colors_remap = new Color[256];
         for (int i = 0; i < colors_remap.Length; i++)
         {
-            if (Ranks[i] > 8)
+            if (redCounts[i] > 8)
             {
                 colors_remap[i] = Color.red;
                 count_R++;
             }
-            else if (Ghanks[i] > 8)
+            else if (greenCounts[i] > 8)
             {
                 colors_remap[i] = Color.green;
             }
-            else if (Blanks[i] > 8)
+            else if (blueCounts[i] > 8)
             {
                 colors_remap[i] = Color.blue;
                 count_B++;

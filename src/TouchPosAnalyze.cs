@@ -58,7 +58,7 @@ public class TouchPosAnalyze
     private int hightCell;
 
     private int width, hight;
-    private Vector2 office;
+    private Vector2 offset;
     private Rect rect;
 
     List<int> nIgnore;
@@ -85,25 +85,25 @@ public class TouchPosAnalyze
     public void IniteTexturePos(Texture2D texture)
     {
         //区域集合
-        float[] ci = new float[widthCell * hightCell];
+        float[] cellAlpha = new float[widthCell * hightCell];
         //获取rect区域的像素集合
-        Color[] cl = texture.GetPixels((int)rect.x, (int)rect.y, (int)rect.width, (int)rect.height);
+        Color[] pixels = texture.GetPixels((int)rect.x, (int)rect.y, (int)rect.width, (int)rect.height);
         int n;
-        for (int i = 0; i < cl.Length; i++)
+        for (int i = 0; i < pixels.Length; i++)
         {
             // Maps pixel i, counted row-major inside rect, to grid cell column + row * widthCell.
             n = (int)((float)(widthCell * (i % (int)rect.width)) / (int)rect.width)
               + (int)((float)(hightCell * (i / ((int)rect.width))) / (int)rect.height) * widthCell;
-            ci[n] += cl[i].a;
+            cellAlpha[n] += pixels[i].a;
         }
 
         // The cell area: the cell's width times its height.
-        int nWidthMax = (int)((rect.width / (widthCell)) * (rect.height / hightCell));
+        int cellArea = (int)((rect.width / (widthCell)) * (rect.height / hightCell));
         for (int i = 0; i < cellComplete.Count; i++)
         {
             // Cells whose alpha sum is under completeRatio of the cell area are ignored (0); the
             // rest start out unpainted (-1).
-            if (ci[i] < completeRatio * nWidthMax)
+            if (cellAlpha[i] < completeRatio * cellArea)
             {
                 cellComplete[i] = 0;
             }
@@ -218,23 +218,23 @@ public class TouchPosAnalyze
             // -1 means "not tracking", telling callers that InitComplete has run.
             return -1;
         }
-        int ig_0 = 0;
-        int ig_0_1 = 0;
+        int painted = 0;
+        int unpainted = 0;
         foreach (var c in cellComplete)
         {
             if (c != -1)
             {
                 if (c == 1)
                 {
-                    ig_0++;
+                    painted++;
                 }
             }
             else
             {
-                ig_0_1++;
+                unpainted++;
             }
         }
         // Fraction of tracked cells painted; with no tracked cells this is 0/0, which gives NaN.
-        return (float)ig_0 / (ig_0 + ig_0_1);
+        return (float)painted / (painted + unpainted);
     }
 }

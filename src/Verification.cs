@@ -86,24 +86,24 @@ public class Verification : MonoBehaviour
 
         // Orders the three distinct values into a_1 < a_2 < a_3. The start values 100 and 0 lie
         // outside every possible answer. For example, 30, 12, 56 shows as 12, 30, 56.
-        int temp1 = 100;
-        int temp2 = 0;
+        int smallest = 100;
+        int largest = 0;
         for(int i = 0; i < answers.Length; i++)
         {
-            if (answers[i] < temp1) temp1 = answers[i];
-            if (answers[i] > temp2) temp2 = answers[i];
+            if (answers[i] < smallest) smallest = answers[i];
+            if (answers[i] > largest) largest = answers[i];
         }
 
         for (int i = 0; i < answers.Length; i++)
         {
-            if(temp1 < answers[i] && answers[i] < temp2)
+            if(smallest < answers[i] && answers[i] < largest)
             {
                 a_2.text = answers[i].ToString();
             }
         }
 
-        a_1.text = temp1.ToString();
-        a_3.text = temp2.ToString();
+        a_1.text = smallest.ToString();
+        a_3.text = largest.ToString();
     }
 
 
