@@ -12,7 +12,7 @@ using UnityEngine.Networking;
 /// </summary>
 public class FileSelected : MonoBehaviour,IPointerDownHandler, IPointerUpHandler
 {
-    protected string ArmatureNamr = "ArmatureUI";
+    protected string ArmatureName = "ArmatureUI";
     protected int dragDistance = 5;
     UnityArmatureComponent armatureComp;
     RectTransform rectTransform;
@@ -153,7 +153,7 @@ public class FileSelected : MonoBehaviour,IPointerDownHandler, IPointerUpHandler
     public void InitAnimation(string name)
     {
         animationName = name;
-        GameObject obj = Instantiate<GameObject>(Resources.Load(name + "/" + ArmatureNamr) as GameObject, transform);
+        GameObject obj = Instantiate<GameObject>(Resources.Load(name + "/" + ArmatureName) as GameObject, transform);
         oldScale = obj.transform.localScale;
         armatureComp = obj.GetComponent<UnityArmatureComponent>();
         armatureComp.AddDBEventListener("loopComplete", PlayComplete);

@@ -21,12 +21,12 @@ public class LoadRes
     public MeshRenderer material;
     public static LoadRes instance;
     /// <summary>
-    /// Switches the shared instance to one of the two slots in inss; the slot must have been filled
+    /// Switches the shared instance to one of the two slots in instances; the slot must have been filled
     /// first or instance becomes null.
     /// </summary>
     static public void SetNowIns(int nowLoadRes)
     {
-        instance = inss[nowLoadRes];
+        instance = instances[nowLoadRes];
     }
 
     //本地存储路径
@@ -44,7 +44,7 @@ public class LoadRes
         PathURL = Application.persistentDataPath + "/PaintTexture/";
         Debug.LogWarning("PathURL: " + PathURL);
     }
-    public static LoadRes[] inss = new LoadRes[2];
+    public static LoadRes[] instances = new LoadRes[2];
     /// <summary>
     /// 清除作画记录
     /// </summary>
@@ -189,18 +189,18 @@ public class LoadRes
         if (Directory.Exists(PathURL + pngName + "/"))
         {
             DirectoryInfo dir = new DirectoryInfo(PathURL + pngName + "/");
-            var filse = dir.GetFiles();
-            Array.Sort(filse, (a, b) => string.CompareOrdinal(a.Name, b.Name));
-            for (int i = 0; i < filse.Length; i++)
+            var files = dir.GetFiles();
+            Array.Sort(files, (a, b) => string.CompareOrdinal(a.Name, b.Name));
+            for (int i = 0; i < files.Length; i++)
             {
                 // Keeps only names whose last three characters are "png"; a name shorter than
                 // three characters would throw here.
-                if (filse[i].Name.Remove(0, filse[i].Name.Length - 3) == "png")
+                if (files[i].Name.Remove(0, files[i].Name.Length - 3) == "png")
                 {
-                    WWW www = new WWW("file://" + PathURL + pngName + "/" + filse[i].Name);
+                    WWW www = new WWW("file://" + PathURL + pngName + "/" + files[i].Name);
                     yield return www;
                     Texture2D tmp = www.texture;
-                    tmp.name = filse[i].Name;
+                    tmp.name = files[i].Name;
                     HistoryList.Add(tmp);
                 }
             }

@@ -32,7 +32,7 @@ public class ModleMaker : MonoBehaviour
     public GameObject verAllPngs;
     public GameObject verPlayer;
     GameObject insPaint;
-    GameObject insSctoll;
+    GameObject insScroll;
     public static ModleMaker instance;
     public Camera uiCamera;
     private void Start()
@@ -69,23 +69,23 @@ public class ModleMaker : MonoBehaviour
     /// </summary>
     public void InitScroll()
     {
-        if (insSctoll != null)
+        if (insScroll != null)
         {
             FileSelected.DestoryCells();
-            Destroy(insSctoll);
+            Destroy(insScroll);
         }
         Resources.UnloadUnusedAssets();
 
         // Aspect ratio relative to 16:9, e.g. 2400x1080 gives about 2.22/1.78 = 1.25, so cells
         // become 687.5 wide.
         float tmpF = ((float)Screen.width / Screen.height) / 1.7777778f;
-        insSctoll = GameObject.Instantiate(scroll, bg.transform);
+        insScroll = GameObject.Instantiate(scroll, bg.transform);
         // Height is fixed at 1080 and width follows the screen, e.g. 1920x1080 gives 1920.
-        insSctoll.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f / ((float)Screen.height / Screen.width), 1080f);
-        insSctoll.GetComponent<SimpleScrollSnap>().size = new Vector2(tmpF * 550f, 500f);
+        insScroll.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f / ((float)Screen.height / Screen.width), 1080f);
+        insScroll.GetComponent<SimpleScrollSnap>().size = new Vector2(tmpF * 550f, 500f);
 
-        insSctoll.GetComponent<SimpleScrollSnap>().itemName = itemName;
-        changeScene.uis[myNumber] = insSctoll;
+        insScroll.GetComponent<SimpleScrollSnap>().itemName = itemName;
+        changeScene.uis[myNumber] = insScroll;
         IniteNowUI();
     }
     /// <summary>
@@ -94,20 +94,20 @@ public class ModleMaker : MonoBehaviour
     /// </summary>
     public void NewScroll()
     {
-        if (insSctoll != null)
+        if (insScroll != null)
         {
             FileSelected.DestoryCells();
-            Destroy(insSctoll);
+            Destroy(insScroll);
         }
         Resources.UnloadUnusedAssets();
 
         float tmpF = ((float)Screen.width / Screen.height) / 1.7777778f;
-        insSctoll = GameObject.Instantiate(scroll, bg.transform);
-        insSctoll.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f / ((float)Screen.height / Screen.width), 1080f);
-        insSctoll.GetComponent<SimpleScrollSnap>().size = new Vector2(tmpF * 550f, 500f);
+        insScroll = GameObject.Instantiate(scroll, bg.transform);
+        insScroll.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f / ((float)Screen.height / Screen.width), 1080f);
+        insScroll.GetComponent<SimpleScrollSnap>().size = new Vector2(tmpF * 550f, 500f);
 
-        insSctoll.GetComponent<SimpleScrollSnap>().itemName = itemName;
-        changeScene.uis[myNumber] = insSctoll;
+        insScroll.GetComponent<SimpleScrollSnap>().itemName = itemName;
+        changeScene.uis[myNumber] = insScroll;
     }
     /// <summary>
     /// 初始化当前版本的简易UI
@@ -117,7 +117,7 @@ public class ModleMaker : MonoBehaviour
         // Only the first maker's scroll stays visible, and the active slot is switched back to 0.
         if (myNumber != 0)
         {
-            insSctoll.SetActive(false);
+            insScroll.SetActive(false);
             NowIns = 0;
         }
 
@@ -142,10 +142,10 @@ public class ModleMaker : MonoBehaviour
     {
         yield return new WaitForSeconds(1f);
         bg.SetActive(isAcrivity);
-        if (insSctoll != null && !isAcrivity)
+        if (insScroll != null && !isAcrivity)
         {
             FileSelected.DestoryCells();
-            Destroy(insSctoll);
+            Destroy(insScroll);
             Resources.UnloadUnusedAssets();
         }
         yield return new WaitForSeconds(1f);
@@ -184,7 +184,7 @@ public class ModleMaker : MonoBehaviour
         {
             StartCoroutine(SetScrollActivty(true));
             FileSelected.DestoryCells();
-            Destroy(insSctoll);
+            Destroy(insScroll);
             NewScroll();
             Resources.UnloadUnusedAssets();
             GC.Collect();

@@ -25,7 +25,7 @@ public class TextureResMgr
 		public float pivot_X;
 		public float pivot_Y;
 
-		public Vector2 office;
+		public Vector2 offset;
 
 		public string name;
 
@@ -40,7 +40,7 @@ public class TextureResMgr
 			pivot_Y = sprite.pivot.y;
 			// Offset of the pivot from the rect centre, as a fraction of SpriteMake.displaySize;
 			// zero when the pivot sits at the centre.
-			office = new Vector2((sprite.pivot.x - sprite.textureRect.width / 2) / SpriteMake.displaySize.x,
+			offset = new Vector2((sprite.pivot.x - sprite.textureRect.width / 2) / SpriteMake.displaySize.x,
 							(sprite.pivot.y - sprite.textureRect.height / 2) / SpriteMake.displaySize.y);
 			name = sprite.name;
 		}
@@ -64,7 +64,7 @@ public class TextureResMgr
 	public RawImage rawImage;
 	string myName;
 
-	Rect brforeRect;
+	Rect beforeRect;
 	public TextureResMgr(RawImage raw, string name)
 
 	{
@@ -123,13 +123,13 @@ public class TextureResMgr
 			InitePng();
 		}
 
-		float officeX = (0.5f - spriteInfos[nCurSprite].office.x);
-		float officeY = (0.5f - spriteInfos[nCurSprite].office.y);
+		float offsetX = (0.5f - spriteInfos[nCurSprite].offset.x);
+		float offsetY = (0.5f - spriteInfos[nCurSprite].offset.y);
 
 		curPng.SetPixels(spriteInfos[nSprite].x, spriteInfos[nSprite].y,
 						spriteInfos[nSprite].width, spriteInfos[nSprite].height,
-						tmpTexture.GetPixels((int)(officeX * SpriteMake.displaySize.x - 0.5f * spriteInfos[nCurSprite].width),
-											(int)(officeY * SpriteMake.displaySize.y - 0.5f * spriteInfos[nCurSprite].height),
+						tmpTexture.GetPixels((int)(offsetX * SpriteMake.displaySize.x - 0.5f * spriteInfos[nCurSprite].width),
+											(int)(offsetY * SpriteMake.displaySize.y - 0.5f * spriteInfos[nCurSprite].height),
 											spriteInfos[nCurSprite].width, spriteInfos[nCurSprite].height));
 
 		curPng.Apply();
@@ -167,14 +167,14 @@ public class TextureResMgr
 		curPng.Apply();
 
 		// Remembered so ClearTextureInPng can size its blank block from the last saved area.
-		brforeRect = rect;
+		beforeRect = rect;
 	}
 
 	//清除选择框的贴图
 	private void ClearTextureInPng(int nSprite)
 	{
 		//创建空白贴图
-		Texture2D newTexture = new Texture2D((int)(brforeRect.width / SpriteMake.SetSize.x), (int)(brforeRect.height / SpriteMake.SetSize.y));
+		Texture2D newTexture = new Texture2D((int)(beforeRect.width / SpriteMake.SetSize.x), (int)(beforeRect.height / SpriteMake.SetSize.y));
 		Color[] emptyColor = new Color[newTexture.width * newTexture.height];
 		newTexture.SetPixels(emptyColor);
 

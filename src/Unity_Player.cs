@@ -76,7 +76,7 @@ public class Unity_Player : MonoBehaviour
 
 	private AndroidJavaObject androidObj;
 
-	public static PlayerData josnData;
+	public static PlayerData jsonData;
 
 	public string[] unlockNames;
 	public string modleName;
@@ -97,15 +97,15 @@ public class Unity_Player : MonoBehaviour
 		string data = Convert.ToBase64String(bytes);
 
 		ToPlayer toJson = new ToPlayer(data);
-		string toJosn = JsonUtility.ToJson(toJson);
-		InputToPlayer("appShareImage", toJosn);
+		string json = JsonUtility.ToJson(toJson);
+		InputToPlayer("appShareImage", json);
 	}
 
 	public void SendLockState(string id, int state)
 	{
 		ToPlayer toJson = new ToPlayer(id, state);
-		string toJosn = JsonUtility.ToJson(toJson);
-		InputToPlayer("appClickTemplate", toJosn);
+		string json = JsonUtility.ToJson(toJson);
+		InputToPlayer("appClickTemplate", json);
 		Debug.LogError(id+"_"+state);
 	}
 
@@ -116,8 +116,8 @@ public class Unity_Player : MonoBehaviour
 	{
 		try
 		{
-			josnData = JsonUtility.FromJson<PlayerData>(jsonStr);
-			Debug.LogWarning("josnData: " + josnData.numStr + "_" + josnData.state + "_" + josnData.fromTime + "_" + josnData.toTime + "_" + josnData.todayTime);
+			jsonData = JsonUtility.FromJson<PlayerData>(jsonStr);
+			Debug.LogWarning("jsonData: " + jsonData.numStr + "_" + jsonData.state + "_" + jsonData.fromTime + "_" + jsonData.toTime + "_" + jsonData.todayTime);
 		}
 		catch(Exception e)
 		{
@@ -125,11 +125,11 @@ public class Unity_Player : MonoBehaviour
 			return;
 		}
 
-		if(josnData.numStr == "appSubscribeState")
+		if(jsonData.numStr == "appSubscribeState")
 		{
-			Debug.LogError("appSubscribeState: " + josnData.state);
+			Debug.LogError("appSubscribeState: " + jsonData.state);
 			// Only state 2 unlocks; any other value locks.
-			if (josnData.state == 2)
+			if (jsonData.state == 2)
 			{
 				FileSelected.Unlock();
 			}
@@ -139,15 +139,15 @@ public class Unity_Player : MonoBehaviour
 			}
 		}
 
-		if (josnData.numStr == "appLanguage")
+		if (jsonData.numStr == "appLanguage")
 		{
-			GameSetting.instance.ChangeLanguage(josnData.type);
+			GameSetting.instance.ChangeLanguage(jsonData.type);
 		}
 
-		if (josnData.numStr == "appVerification")
+		if (jsonData.numStr == "appVerification")
 		{
 			ModleMaker.instance.verPlayer.SetActive(true);
-			ModleMaker.instance.verPlayer.GetComponent<Verification>().correctFunction = josnData.actionName;
+			ModleMaker.instance.verPlayer.GetComponent<Verification>().correctFunction = jsonData.actionName;
 
 			// Handlers are set, not added, so a request made while the gate is still shown leaves
 			// exactly one subscription; Verification clears them in OnDisable.
@@ -155,11 +155,11 @@ public class Unity_Player : MonoBehaviour
 			ModleMaker.instance.verPlayer.GetComponent<Verification>().uncorrectAction = UncorrectFunctionName;
 		}
 
-		if (josnData.numStr == "appUnlockTemplate")
+		if (jsonData.numStr == "appUnlockTemplate")
 		{
 				// Comma-separated IDs, e.g. "a,b" gives two unlocks. Parts are not trimmed, so "a,
 				// b" yields " b".
-				unlockNames = josnData.templateID.Split(',');
+				unlockNames = jsonData.templateID.Split(',');
 			for(int i = 0; i < unlockNames.Length; i++)
 			{
 				FileSelected.Unlock(unlockNames[i]);
@@ -176,15 +176,15 @@ public class Unity_Player : MonoBehaviour
 	public void CorrectFunctionName(string function)
 	{
 		// verification 1 means the answer was right; UncorrectFunctionName sends 0.
-		ToPlayer toJosn = new ToPlayer(1, 1);
-		string json = JsonUtility.ToJson(toJosn);
+		ToPlayer toJson = new ToPlayer(1, 1);
+		string json = JsonUtility.ToJson(toJson);
 		InputToPlayer(function, json);
 	}
 
 	public void UncorrectFunctionName(string function)
 	{
-		ToPlayer toJosn = new ToPlayer(1, 0);
-		string json = JsonUtility.ToJson(toJosn);
+		ToPlayer toJson = new ToPlayer(1, 0);
+		string json = JsonUtility.ToJson(toJson);
 		InputToPlayer(function, json);
 	}
 
