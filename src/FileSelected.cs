@@ -48,9 +48,7 @@ public class FileSelected : MonoBehaviour,IPointerDownHandler, IPointerUpHandler
         if (materialDic2 == null)
             materialDic2 = new Dictionary<string, Texture2D>();
         toggle = GetComponent<Toggle>();
-        toggle.onValueChanged.AddListener((bool tmpbool) => {
-            OnToggleChange(tmpbool);
-        });
+        toggle.onValueChanged.AddListener(OnToggleChange);
     }
 
 

@@ -179,19 +179,14 @@ public class ModleMaker : MonoBehaviour
         mark.gameObject.SetActive(true);
         mark.color = Color.white;
         mark.DOColor(new Color(1, 1, 1, 0), 1f).SetDelay(1f);
-        // The lambda runs at once; it only groups the steps.
-        new Action(() =>
-        {
-            StartCoroutine(SetScrollActivty(true));
-            FileSelected.DestoryCells();
-            Destroy(insScroll);
-            NewScroll();
-            Resources.UnloadUnusedAssets();
-            GC.Collect();
-            ChangeScene.instance.SetEnd();
-            Unity_Player.instance.reChick();
-
-        })();
+        StartCoroutine(SetScrollActivty(true));
+        FileSelected.DestoryCells();
+        Destroy(insScroll);
+        NewScroll();
+        Resources.UnloadUnusedAssets();
+        GC.Collect();
+        ChangeScene.instance.SetEnd();
+        Unity_Player.instance.reChick();
     }
     public void LeavePaint()
     {
@@ -199,17 +194,13 @@ public class ModleMaker : MonoBehaviour
         mark.gameObject.SetActive(true);
         mark.color = Color.white;
         mark.DOColor(new Color(1, 1, 1, 0), 1f).SetDelay(1f);
-        new Action(() =>
-        {
-            StartCoroutine(SetScrollActivty(true));
-            Destroy(insPaint);
-            NewScroll();
-            Resources.UnloadUnusedAssets();
-            GC.Collect();
-            ChangeScene.instance.SetEnd();
-            Unity_Player.instance.reChick();
-        })();
-
+        StartCoroutine(SetScrollActivty(true));
+        Destroy(insPaint);
+        NewScroll();
+        Resources.UnloadUnusedAssets();
+        GC.Collect();
+        ChangeScene.instance.SetEnd();
+        Unity_Player.instance.reChick();
     }
     void Update()
     {

@@ -57,8 +57,7 @@ public class MusicMgr : MonoBehaviour {
     /// </summary>
     private void PlayList()
     {
-        int index = 0;
-        bgmAudioSource.clip = audioClips[index];
+        bgmAudioSource.clip = audioClips[0];
         bgmAudioSource.Play();
         bgmAudioSource.loop = true;
 
@@ -104,9 +103,9 @@ public class MusicMgr : MonoBehaviour {
     {
         if (!effectAudioSource.isPlaying)
         {
-            // Index 7 is Painting. It plays only when no effect is playing, so repeated calls
-            // while painting do not restart the clip.
-            PlayClipEffect(audioClips[7]);
+            // It plays only when no effect is playing, so repeated calls while painting do not
+            // restart the clip.
+            PlayClipEffect(audioClips[(int)AudioClipType.Painting]);
         }
     }
     /// <summary>
@@ -114,8 +113,7 @@ public class MusicMgr : MonoBehaviour {
     /// </summary>
     public void SetScrollVolume()
     {
-        // Index 8 is Scroll.
-        PlayClipEffect(audioClips[8]);
+        PlayClipEffect(audioClips[(int)AudioClipType.Scroll]);
     }
     /// <summary>
     /// 加载人物语音

@@ -382,10 +382,10 @@ public class SpriteMake : MonoBehaviour
         }
 
         // After "am_over" finishes, "am_03" plays at one third of the screen width.
-        Action callBack = new Action(() =>
+        Action callBack = () =>
         {
             animationPlay.PlayArmature("am_03", new Vector2(Screen.width / 3, Screen.height / 2), 1, 2);
-        });
+        };
         animationPlay.PlayArmature("am_over", 1,callBack);
     }
 
@@ -674,10 +674,10 @@ public class SpriteMake : MonoBehaviour
     void NextStepAnimation()
     {
         InitPaintView();
-        Action callBack = new Action(() =>
+        Action callBack = () =>
         {
             StartCoroutine(SetBgDisplay(LimitMesh, TextureRes.SpriteInfos[_CurSprite]));
-        });
+        };
         MusicMgr.instance.LoadMusic(modleName, _CurSprite);
         // If the step has no intro animation, the next limit is shown at once.
         if (animationPlay.haveAnimation("am_" + _CurSprite))
