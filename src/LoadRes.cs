@@ -55,10 +55,10 @@ public class LoadRes
         DirectoryInfo root = new DirectoryInfo(PathURL);
         foreach (var dic in root.GetDirectories())
         {
-            foreach (var g in dic.GetFiles())
+            foreach (var file in dic.GetFiles())
             {
-                if(!g.Name.Contains("_favorite"))
-                    g.Delete();//删除文件夹中的所有图像
+                if(!file.Name.Contains("_favorite"))
+                    file.Delete();//删除文件夹中的所有图像
             }
             // Yields once per model folder so a large history is cleared over several frames
             // instead of one.
@@ -71,9 +71,9 @@ public class LoadRes
             PlayerPrefs.SetInt(dic.Name, 1);
         }
         yield return 0;
-        foreach (var g in root.GetDirectories())
+        foreach (var folder in root.GetDirectories())
         {
-            Debug.LogError("shengxia: "+g.Name);
+            Debug.LogError("shengxia: "+folder.Name);
         }
         PlayerPrefs.Save();
         if (HistoryList != null)

@@ -97,7 +97,7 @@ public class UiMgr : MonoBehaviour
             activityObj.SetActive(false);
             activityButton.DOLocalMoveY(canvas.referenceResolution.y, 1);
             bg.SetActive(true);
-            animationPlan.gameObject.SetActive(true);
+            animationPlan.SetActive(true);
             plan.GetComponent<Image>().enabled = false;
             plan.SetActive(false);
             paintMainCamera.backgroundColor = Color.white;
@@ -117,7 +117,7 @@ public class UiMgr : MonoBehaviour
                 // "Cat/Cat".
                 newBg = Instantiate(Resources.Load(strName + "/" + strName) as GameObject);
                 plan.GetComponent<Image>().enabled = true;
-                animationPlan.gameObject.SetActive(false);
+                animationPlan.SetActive(false);
 
                 if (newBg != null)
                 {
